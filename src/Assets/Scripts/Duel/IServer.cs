@@ -1,0 +1,7 @@
+namespace JALDALIX.Duel
+{
+    public interface IServer
+    {
+        void Receive(IMessage message);
+    }
+}

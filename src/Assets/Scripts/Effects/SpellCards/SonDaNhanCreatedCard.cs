@@ -1,0 +1,24 @@
+using System.Threading.Tasks;
+
+public class SonDaNhanCreatedCard : SpellCard
+{
+    protected override bool PassCondition()
+    {
+        return true;
+    }
+
+    public override async Task PerformEffect()
+    {
+        if (!CanPerform()) { return; }
+        await base.PerformEffect();
+
+        CreateProtectionField();
+        TurnManager.Instance.PassTurnAutomatically();
+    }
+
+    private async void CreateProtectionField()
+    {
+        HealthManager.Instance.playerHealth.isProtected = true;
+        await NakamaServer.Instance.ServerRPC_SetProtect(true);
+    }
+}

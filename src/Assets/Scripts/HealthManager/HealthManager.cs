@@ -1,0 +1,46 @@
+using UnityEngine;
+
+public class HealthManager : MonoBehaviour
+{
+    public PlayerHealth playerHealth;
+    public PlayerHealth opponentHealth;
+
+    public static HealthManager Instance { get; private set; }
+
+    private void Awake()
+    {
+        transform.SetParent(transform.root);
+        DontDestroyOnLoad(this);
+
+        Instance = this;
+    }
+
+    private void Start()
+    {
+        TurnManager.Instance.OnPhaseChanged += HandleNewRound;
+    }
+
+    private void HandleNewRound(Phase phase)
+    {
+    }
+
+    public void SetPlayersHealth(int value)
+    {
+        playerHealth.ChangeHealth(value);
+    
+    }
+
+    public void SetOpponentHealth(int value)
+    {
+        opponentHealth.ChangeHealth(value);
+
+    }
+
+    public int GetPlayersHealth() => playerHealth.health;
+    public int GetOpponentsHealth() => opponentHealth.health;
+
+    private void Bleed()
+    {
+    }
+
+}

@@ -1,0 +1,9 @@
+using Cards;
+using UnityEngine;
+
+[CreateAssetMenu]
+public class CardScriptableObjects : ScriptableObject
+{
+    public CardData cardData;
+    public Sprite cardSprite;
+}

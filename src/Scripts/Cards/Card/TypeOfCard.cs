@@ -1,0 +1,9 @@
+namespace Cards
+{
+    public enum TypeOfCard
+    {
+        Num,
+        Spell,
+        Hero
+    }
+}

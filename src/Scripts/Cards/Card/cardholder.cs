@@ -1,0 +1,6 @@
+public enum CardHolderType
+{
+    Num,
+    Spell,
+    Graveyard
+}

@@ -1,0 +1,8 @@
+using System;
+
+[Serializable]
+public class PlayerData
+{
+    public string playerName;
+    public string playerId;
+}

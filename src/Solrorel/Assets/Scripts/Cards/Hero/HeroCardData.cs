@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class HeroCardData : Cards.CardData
+{
+
+}

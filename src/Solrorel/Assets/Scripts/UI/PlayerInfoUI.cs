@@ -1,0 +1,14 @@
+using Nakama;
+using TMPro;
+using UnityEngine;
+
+public class PlayerInfoUI : MonoBehaviour
+{
+    [SerializeField] TextMeshProUGUI playerNameText, idText;
+
+    public void Display(ISession iSession)
+    {
+        playerNameText.text = iSession.Username;
+        idText.text = iSession.UserId;
+    }
+}
