@@ -16,10 +16,10 @@ using Void = EditorAttributes.Void;
 
 public class NakamaServer : MonoBehaviour
 {
-    private readonly string scheme = "https";
-    private readonly string host = "s.server.example";
-    private int port = 443;
-    private string key = "defaultkey";
+    [SerializeField] private string scheme = "https";
+    [SerializeField] private string host = "s.server.example";
+    [SerializeField] private int port = 443;
+    [SerializeField] private string key = "defaultkey";
     
     private IClient client;
     private ISession session;

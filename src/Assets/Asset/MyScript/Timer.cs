@@ -23,7 +23,7 @@ public class Timer : MonoBehaviour
     void Update()
     {
         ChangeColor();
-        if(!TurnManager.Instance.IsMyTurn() || TurnManager.Instance.currentPhase == Phase.Effect || TurnManager.Instance.currentPhase == Phase.CombatCalculation || TurnManager.Instance.currentPhase == Phase.ChooseEffect)
+        if(!TurnManager.Instance.IsMyTurn() || TurnManager.Instance.currentPhase == Phase.Effect || TurnManager.Instance.currentPhase == Phase.CombatCalculation || TurnManager.Instance.currentPhase == Phase.Effect)
         {
             return;
         }

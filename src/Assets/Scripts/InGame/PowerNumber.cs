@@ -20,7 +20,7 @@ public class PowerNumber : MonoBehaviour
 
     private void ResetAttackPower(Phase phase)
     {
-        if(phase != Phase.Start)
+        if(phase != Phase.Draw)
         {
             return;
         }

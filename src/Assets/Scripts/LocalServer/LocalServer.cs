@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 using JALDALIX.Duel;
-using JALDALIX.Utils;
 
 namespace JALDALIX.Duel.LocalServer
 {

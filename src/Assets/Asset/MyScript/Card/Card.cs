@@ -6,7 +6,6 @@ using UnityEngine;
 using Cards;
 using System.Collections.Generic;
 using UnityEngine.EventSystems;
-using Unity.VisualScripting;
 using UnityEngine.UI;
 
 public abstract class Card : MonoBehaviour, IDebuff, IPointerUpHandler, IPointerDownHandler
@@ -228,7 +227,7 @@ public abstract class Card : MonoBehaviour, IDebuff, IPointerUpHandler, IPointer
             {
                 switch (spellCard.cardData.spellType)
                 {
-                    case SpellType.Normal:
+                    case SpellType.Burst:
                         if (!PassCondition())
                         {
                             ShowNotification();

@@ -1,6 +1,5 @@
 using Cards;
 using DG.Tweening;
-using Unity.VisualScripting.FullSerializer;
 using UnityEngine;
 
 public class ManifestManager : MonoBehaviour

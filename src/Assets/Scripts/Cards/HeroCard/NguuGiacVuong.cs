@@ -17,7 +17,7 @@ public class NguuGiacVuong : HeroCard
     }
     private async void CreateAProtectionCardFor3Rounds()
     {
-        if(cardData.isPlayer == false) 
+        if(this.cardData.isPlayer == false) 
             return;
         CardManager cardManager = GameManager.Instance.playerCardManager;
         var cardInitializer = Object.Instantiate(cardManager.cardInitializer, cardManager.deck).transform.GetChild(0).GetComponent<CardInitializer>();

@@ -19,7 +19,7 @@ public class TamViHo : HeroCard
             return;
         if (!isTriggered)
             return;
-        if (phase != Phase.StartPhase)
+        if (phase != Phase.Draw)
             return;
         int damage = 1;
         if (cardData.isPlayer)

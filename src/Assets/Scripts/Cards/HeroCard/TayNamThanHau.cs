@@ -16,7 +16,7 @@ public class TayNamThanHau : HeroCard
     }
     private void Fleeting(Phase phase)
     {
-        if (phase != Phase.StartPhase)
+        if (phase != Phase.Draw)
             return;
         if (roundsRemaining > 0)
             roundsRemaining--;

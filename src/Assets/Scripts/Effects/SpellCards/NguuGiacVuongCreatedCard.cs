@@ -15,7 +15,7 @@ public class NguuGiacVuongCreatedCard : SpellCard
 
     private async void ReduceRemainingRoundToLive(Phase phase)
     {
-        if (phase != Phase.Start)
+        if (phase != Phase.Draw)
         {
             return;
         }

@@ -20,7 +20,7 @@ public class TangMocThuong : SpellCard
             HeroCard opponentCard = CombatManager.Instance.GetOpponentHeroCard();
             foreach (Buff buff in opponentCard.buffs)
             {
-                if (buff.buffType == Buff.BuffType.Protected)
+                if (buff.buffType == Buff.BuffType.SpellShield)
                 {
                     opponentCard.buffs.Remove(buff);
                     return;
@@ -39,7 +39,7 @@ public class TangMocThuong : SpellCard
             HeroCard playerCard = CombatManager.Instance.GetPlayerHeroCard();
             foreach (Buff buff in playerCard.buffs)
             {
-                if (buff.buffType == Buff.BuffType.Protected)
+                if (buff.buffType == Buff.BuffType.SpellShield)
                 {
                     playerCard.buffs.Remove(buff);
                     return;

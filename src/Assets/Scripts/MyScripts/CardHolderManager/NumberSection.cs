@@ -15,7 +15,7 @@ public class NumberSection : MonoBehaviour
 
     private async void KillPlayedNumberCardsWhenStartingNewRound(Phase phase)
     {
-        if (phase != Phase.Organize)
+        if (phase != Phase.PreCombat)
         {
             return;
         }

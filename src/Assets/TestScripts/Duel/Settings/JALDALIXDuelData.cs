@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using CardGame.Duel;
 using UnityEngine;
 
 namespace JALDALIX.Duel

@@ -5,35 +5,6 @@ using UnityEngine;
 
 namespace JALDALIX
 {
-    public interface ICardData
-    {
-        public string Id { get; }
-        public string Name { get; }
-    }
-
-    public interface IHeroCardData : ICardData
-    {
-        public Element Element { get; }
-        public Clan[] Clans { get; }
-        public short Level { get; }
-        public string MainSkill { get; }
-        public string SubSkill { get; }
-        public string UltimateSkill { get; }
-    }
-
-    public interface INumberCardData : ICardData
-    {
-        public short Value { get; }
-        public Clan Clan { get; }
-        public NumberCardType Type { get; }
-    }
-
-    public interface ISpellCardData : ICardData
-    {
-        public SpellCardType Type { get; }
-        public string Effect { get; }
-    }
-
     public abstract class CardData : ICardData
     {
         [SerializeField] private string _id;

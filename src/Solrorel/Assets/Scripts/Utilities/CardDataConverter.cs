@@ -2,9 +2,9 @@ using Cards;
 using UnityEngine;
 
 
-public class CardDataConverter
+public static class CardDataConverter
 {
-    public static string CardName(Cards.CardData cardData)
+    public static string CardName(this Cards.CardData cardData)
     {
         string type = "";
         string side = cardData.isPlayer ? "Player" : "Enemy";

@@ -150,7 +150,7 @@ public abstract class SpellCard : Card
 
     private async void ReduceRemainingRound(Phase phase)
     {
-        if (phase != Phase.Charge)
+        if (phase != Phase.Draw)
         {
             return;
         }

@@ -46,7 +46,7 @@ public class ConfirmButton : MonoBehaviour
             {
                 await NakamaServer.Instance.ServerRPC_FlipCard(spellCard.cardData);
             }
-            else if (spellCard.cardData.spellType == SpellType.Ground)
+            else if (spellCard.cardData.spellType == SpellType.Continuous)
             {
                 await card.PerformEffect();
             }

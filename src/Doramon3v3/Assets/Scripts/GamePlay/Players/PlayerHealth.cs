@@ -44,7 +44,7 @@ public class PlayerHealth : MonoBehaviour
 
     private void HandleNewRound(Phase phase)
     {
-        if (phase != Phase.Main)
+        if (phase != Phase.Draw)
             return;
 
         isProtected = false;

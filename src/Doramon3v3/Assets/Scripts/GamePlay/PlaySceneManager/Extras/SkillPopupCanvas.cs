@@ -59,7 +59,7 @@ public class SkillPopupCanvas : MonoBehaviour
         else cancelButton.Hide();
     }
 
-    public void ShowNormal(Card card, bool showConfirmButton, bool showCancelButton)
+    public void ShowNormal(Card card, bool showConfirmButton = false, bool showCancelButton = false)
     {
         SwitchTurnButton.DisableClicking();
 

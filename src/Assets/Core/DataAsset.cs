@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace Assets.Core
+{
+    public abstract class DataAsset<T> : ScriptableObject
+    {
+        [SerializeField] private T data;
+    }
+}
