@@ -192,7 +192,7 @@ namespace DG.Tweening
                 catch (Exception e)
                 {
                     Drop(tween);
-                    Debug.LogError(e);
+                    Debug.LogException(e);
                 }
             }
         }
