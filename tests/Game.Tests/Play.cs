@@ -1,9 +1,11 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.Reflection;
 using System.Threading;
 using System.Threading.Tasks;
 using Microsoft.AspNetCore.Builder;
+using Nakama;
 using TMPro;
 using UnityEngine;
 using Xunit.Sdk;
@@ -21,6 +23,12 @@ namespace Game.Tests
             {
                 server = Task.Run(() => NakamaStub.Program.StartAsync(0)).GetAwaiter().GetResult();
                 Environment.SetEnvironmentVariable("NAKAMA_PORT", NakamaStub.Program.GetPort(server).ToString());
+            }
+            if (NakamaServer.Instance != null)
+            {
+                // The last test's client leaves, so that no event of its socket reaches this one's scene.
+                var socket = (ISocket)typeof(NakamaServer).GetField("socket", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(NakamaServer.Instance);
+                Task.Run(() => socket.CloseAsync()).Wait();
             }
             Engine.Clear();
             Host.Boot();
