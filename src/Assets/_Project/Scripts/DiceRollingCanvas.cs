@@ -130,7 +130,7 @@ public class DiceRollingCanvas : MonoBehaviour
         else
         {
             notification.description = "Draw, must reroll";
-            NakamaServer.Instance.ServerRPC_FlipCoin();
+            CardHolderManager.Instance.FlipCoin();
 
             NotificationText.Instance.ShowNormal(notification);
             return;
