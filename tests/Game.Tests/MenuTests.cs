@@ -8,7 +8,7 @@ namespace Game.Tests
 {
     public class MenuTests
     {
-        private static readonly string[] Heroes = { "NgoCong", "SonDaNhan", "TamViHo", "TienLinhMoc", "DuongThienDieu", "AnLacTru" };
+        private static readonly string[] Heroes = Play.Heroes.Append("AnLacTru").ToArray();
 
         private static void ChooseMode()
         {
@@ -104,9 +104,8 @@ namespace Game.Tests
             Play.Boot();
             using var creator = new Opponent();
             string creatorName = creator.WaitFor("PlayerInfoUI_Name: ");
-            creator.Type("click ChooseModeButton");
-            Play.Frames(0.8);
-            creator.Type(Heroes.Take(5).Select(hero => "click Hero_" + hero).Append("click CreateRoomButton").ToArray());
+            Play.PickHeroes(creator.Type, Play.OpponentHeroes);
+            creator.Type("click CreateRoomButton");
             string room = creator.WaitFor("LobbyPanel_RoomId: ", () => creator.Type("show LobbyPanel"));
 
             ChooseMode();

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.Linq;
 using System.Reflection;
 using System.Threading;
 using System.Threading.Tasks;
@@ -34,6 +35,35 @@ namespace Game.Tests
             Host.Boot();
             Until(() => NakamaServer.Instance != null);
         }
+
+        public static readonly string[] Heroes = { "NgoCong", "SonDaNhan", "TamViHo", "TienLinhMoc", "DuongThienDieu" };
+        public static readonly string[] OpponentHeroes = { "AnLacTru", "ChauPhongMa", "CuuDaTuong", "KhuongLangThan", "HoaLongKhuyen" };
+
+        // Main menu to a confirmed pick of heroes, typed into either client.
+        public static void PickHeroes(Action<string[]> type, string[] heroes)
+        {
+            type(new[] { "click ChooseModeButton" });
+            Frames(0.8);
+            type(heroes.Select(hero => "click Hero_" + hero).Append("click ConfirmButton").ToArray());
+        }
+
+        // This client creates a room, a second client joins it; returns the second client once both are in
+        // Play_Scene and the dice have said who acts first.
+        public static Opponent StartMatch()
+        {
+            Boot();
+            var opponent = new Opponent();
+            PickHeroes(Type, Heroes);
+            PickHeroes(opponent.Type, OpponentHeroes);
+            Type("click CreateRoomButton");
+            Until(() => !string.IsNullOrEmpty(NakamaServer.Instance.matchName));
+            opponent.Type("type JoinMatchInput " + NakamaServer.Instance.matchName, "click JoinMatchButton");
+            Until(() => Text("NotificationText_Text")?.EndsWith("act first") == true, 30);
+            opponent.WaitFor("NotificationText_Text: ", () => opponent.Type("show NotificationText"), MyTurn ? "Opponent act first" : "You act first");
+            return opponent;
+        }
+
+        public static bool MyTurn => TurnManager.Instance.IsMyTurn();
 
         // Typed input, one pointer action on a named object.
         public static void Type(params string[] lines)
@@ -112,7 +142,7 @@ namespace Game.Tests
         }
 
         // Runs this process's frames until the opponent prints a line starting with prefix, followed by value when
-        // given, else by any text; returns the rest. ask, when given, is done every 0.2 s until then.
+        // given (which may go on over the next lines), else by any text; returns the rest of that line. ask, when given, is done every 0.2 s until then.
         public string WaitFor(string prefix, Action ask = null, string value = null, double seconds = 15)
         {
             string found = null;
@@ -131,7 +161,8 @@ namespace Game.Tests
                     for (; seen < output.Count && found == null; seen++)
                     {
                         string rest = output[seen].StartsWith(prefix) ? output[seen].Substring(prefix.Length) : null;
-                        if (rest != null && (value == null ? rest != "" : rest == value))
+                        string lines = rest + "\n" + string.Join("\n", output.Skip(seen + 1).Take(2));
+                        if (rest != null && (value == null ? rest != "" : rest == value || lines.StartsWith(value + "\n")))
                         {
                             found = rest;
                         }
@@ -140,6 +171,12 @@ namespace Game.Tests
                 return found != null;
             }, seconds);
             return found;
+        }
+
+        // What the opponent's screen shows under name: a line prefix + value.
+        public void Shows(string name, string prefix, string value)
+        {
+            WaitFor(prefix, () => Type($"show \"{name}\""), value);
         }
 
         public void Dispose()
