@@ -12,7 +12,7 @@ using UnityEngine.EventSystems;
 
 public static class PlayerInput
 {
-    private const string Usage = "click NAME | hold NAME | drag NAME TARGET | type NAME TEXT | button NAME METHOD | show NAME | quit";
+    private const string Usage = "click NAME | hold NAME | drag NAME TARGET | type NAME TEXT | button NAME METHOD | show NAME | point NAME WORD | quit";
 
     public static void Run(string line)
     {
@@ -23,8 +23,8 @@ public static class PlayerInput
             Host.quitting = true;
             return;
         }
-        int needed = verb == "drag" || verb == "button" ? 3 : 2;
-        if (Array.IndexOf(new[] { "click", "hold", "drag", "type", "button", "show" }, verb) < 0 || words.Count < needed)
+        int needed = verb == "drag" || verb == "button" || verb == "point" ? 3 : 2;
+        if (Array.IndexOf(new[] { "click", "hold", "drag", "type", "button", "show", "point" }, verb) < 0 || words.Count < needed)
         {
             Console.WriteLine(Usage);
             return;
@@ -60,6 +60,9 @@ public static class PlayerInput
                 break;
             case "show":
                 Show(go);
+                break;
+            case "point":
+                Point(go, Word(words[2]));
                 break;
         }
     }
@@ -127,6 +130,23 @@ public static class PlayerInput
     {
         Input.mousePosition = go.transform.position;
         return new PointerEventData { position = go.transform.position, pointerCurrentRaycast = new RaycastResult { gameObject = go } };
+    }
+
+    // The pointer moves onto the middle of the first WORD of the object's text, where the text lays it out.
+    private static void Point(GameObject go, string word)
+    {
+        TMP_Text text = go.GetComponent<TMP_Text>();
+        int index = text == null ? -1 : Array.FindIndex(text.textInfo.wordInfo, w => w.GetWord() == word);
+        if (index < 0)
+        {
+            Console.WriteLine(go.name + " shows no word " + word);
+            return;
+        }
+        TMP_WordInfo at = text.textInfo.wordInfo[index];
+        Vector3 position = go.transform.position + new Vector3((at.column + at.characterCount / 2f) * TMP_Text.CharacterWidth, -(at.line + 0.5f) * TMP_Text.LineHeight, 0);
+        Input.mousePosition = position;
+        PointerEventData data = new PointerEventData { position = position, pointerCurrentRaycast = new RaycastResult { gameObject = go } };
+        Send<IPointerMoveHandler>(go, h => h.OnPointerMove(data));
     }
 
     // Every active and enabled component of the object that handles the event; an exception is logged, as in Unity.

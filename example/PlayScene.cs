@@ -112,6 +112,7 @@ public static class PlayScene
         GameObject detailObject = Scenes.Ui("CardDetail", canvas);
         detailObject.AddComponent<CanvasGroup>();
         CardDetail detail = detailObject.AddComponent<CardDetail>();
+        detailObject.AddComponent<Button>().onClick.AddListener(detail.Hide);
         Scenes.Set(detail, "cardElementImage", Scenes.Ui<Image>("CardDetail_Element", detailObject));
         Scenes.Set(detail, "cardName", Scenes.Text(detailObject, "Name"));
         Scenes.Set(detail, "cardDescription", Scenes.Text(detailObject, "Description"));

@@ -5,6 +5,9 @@ using System.Text;
 using UnityEngine;
 using UnityEngine.UI;
 
+// The host points at a word where this plain layout puts it.
+[assembly: System.Runtime.CompilerServices.InternalsVisibleTo("example")]
+
 namespace TMPro
 {
     public abstract class TMP_Text : MaskableGraphic

@@ -40,7 +40,7 @@ public class CardDetail : MonoBehaviour
         canvasGroup.blocksRaycasts = true;
         canvasGroup.interactable = true;
         
-        cardName.text = card.cardData.cardType == Cards.TypeOfCard.Hero ? $"Lá số {card.cardData.power}" : card.cardData.inGameName;
+        cardName.text = card.cardData.cardType == Cards.TypeOfCard.Num ? $"Lá số {card.cardData.power}" : card.cardData.inGameName;
 
         cardElementImage.color = ElementColor(card.GetCardData());
 
@@ -54,7 +54,7 @@ public class CardDetail : MonoBehaviour
             subSkillBox.ShowUnusable();
         }
 
-        else if(card.cardData.cardType == Cards.TypeOfCard.Hero)
+        else if(card.cardData.cardType == Cards.TypeOfCard.Num)
         {
             mainSkillBox.ShowUnusable();
             subSkillBox.ShowUnusable();
