@@ -64,7 +64,7 @@ public class HoaHuyetTran : SpellCard
             }
         }
 
-        foreach (HeroCard heroCard in GameManager.Instance.playerCardManager.heroCards)
+        foreach (HeroCard heroCard in GameManager.Instance.opponentCardManager.heroCards)
         {
             if (heroCard.GetCardData().trait.Contains(Cards.Trait.Demon))
             {

@@ -25,6 +25,7 @@ public class KhienTruongSon : SpellCard
     public override async Task PerformEffect()
     {
         await base.PerformEffect();
+        DecreaseAttackPower();
     }
 
     private async void DecreaseAttackPower()

@@ -35,7 +35,7 @@ public class TrieuLucTinh : SpellCard, ITarget
 
     protected override bool PassCondition()
     {
-        return new List<HeroCard>()
+        return GameManager.Instance.playerCardManager.heroCards
         .Find(t => t.slot.GetCombatState()==false);
     }
 
