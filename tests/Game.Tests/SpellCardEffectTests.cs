@@ -65,13 +65,7 @@ namespace Game.Tests
         // the opponent's CardManager.CreateCard puts in the "Enemy" hand.
         public static Card Give(string asset, bool player = true)
         {
-            CardData so = Resources.Load<CardScriptableObjects>("ScriptableObjects/" + asset).cardData;
-            CardData data = new CardData
-            {
-                cardType = so.cardType, trait = so.trait, element = so.element, name = so.name, power = so.power, spellType = so.spellType, spellSkill = so.spellSkill,
-                mainSkill = so.mainSkill, subSkill = so.subSkill, health = so.health, cardDebuffList = so.cardDebuffList, showConfirmButton = so.showConfirmButton,
-                showCancelButton = so.showCancelButton, userID = NakamaServer.Instance.playerList.players[0].playerName, id = created++, isPlayer = true,
-            };
+            CardData data = Data(asset);
             CardManager cards = player ? GameManager.Instance.playerCardManager : GameManager.Instance.opponentCardManager;
             Card card;
             if (player)
@@ -90,6 +84,32 @@ namespace Game.Tests
             }
             Play.Frames(0.05);
             return card;
+        }
+
+        // A hero of either side besides the match's five, set up as CardManager sets up the heroes it deals (not
+        // counted among them).
+        public static HeroCard MakeHero(string asset, bool player = true)
+        {
+            CardData data = Data(asset);
+            data.isPlayer = player;
+            CardManager cards = player ? GameManager.Instance.playerCardManager : GameManager.Instance.opponentCardManager;
+            CardInitializer initializer = UnityEngine.Object.Instantiate(cards.cardInitializer, cards.tempHolder).transform.GetChild(0).GetComponent<CardInitializer>();
+            initializer.InitializeHeroCard(data);
+            HeroCard hero = initializer.GetComponent<HeroCard>();
+            Play.Until(() => cards.heroCards.Remove(hero));
+            return hero;
+        }
+
+        public static CardData Data(string asset)
+        {
+            CardData so = Resources.Load<CardScriptableObjects>("ScriptableObjects/" + asset).cardData;
+            CardData data = new CardData
+            {
+                cardType = so.cardType, trait = so.trait, element = so.element, name = so.name, power = so.power, spellType = so.spellType, spellSkill = so.spellSkill,
+                mainSkill = so.mainSkill, subSkill = so.subSkill, health = so.health, cardDebuffList = so.cardDebuffList, showConfirmButton = so.showConfirmButton,
+                showCancelButton = so.showCancelButton, userID = NakamaServer.Instance.playerList.players[0].playerName, id = created++, isPlayer = true,
+            };
+            return data;
         }
 
         // The card's condition; when it fails, the notification it shows.

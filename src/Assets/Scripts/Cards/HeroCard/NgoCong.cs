@@ -96,6 +96,7 @@ public class NgoCong : HeroCard, ITarget
             return;
         await card.TakeDamage(-1);
         await IncreaseAttackPower();
+        ShowVisual();
     }
     private async Task IncreaseAttackPower()
     {

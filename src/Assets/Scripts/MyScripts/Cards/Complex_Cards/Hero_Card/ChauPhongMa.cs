@@ -29,6 +29,7 @@ public class ChauPhongMa : HeroCard
 
         roundsRemaining--;
         slot.cardVisual.CardSprite().ShowSubText(roundsRemaining);
+        SpawnPopup();
 
         ChangedPowerValue changedPowerValue = new ChangedPowerValue
         {
@@ -54,14 +55,14 @@ public class ChauPhongMa : HeroCard
         SpawnAttackPowerPopup playerPopup = new SpawnAttackPowerPopup
         {
             isPlayer = cardData.isPlayer,
-            text = string.Format("-{0}", ReducedPlayerPower()),
+            text = string.Format("{0}", ReducedPlayerPower()),
             position = VectorStringSerializer.SerializeVector3(CombatManager.Instance.GetPlayerHeroCard().slot.parent.anchoredPosition)
         };
 
         SpawnAttackPowerPopup opponentPopup = new SpawnAttackPowerPopup
         {
             isPlayer = cardData.isPlayer,
-            text = string.Format("-{0}", ReducedOpponentPower()),
+            text = string.Format("{0}", ReducedOpponentPower()),
             position = VectorStringSerializer.SerializeVector3(CombatManager.Instance.GetOpponentHeroCard().slot.parent.anchoredPosition)
         };
 

@@ -1,0 +1,279 @@
+using System;
+using System.Linq;
+using System.Reflection;
+using Cards;
+using TMPro;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+    public class HeroSkillTests : IClassFixture<CardMatch>
+    {
+        private readonly CardMatch match;
+
+        public HeroSkillTests(CardMatch match)
+        {
+            this.match = match;
+            Table.Regain(match.Opponent);
+        }
+
+        private static CardHolder Numbers(bool player) => player ? CardHolderManager.Instance.playerNumberCardHolder : CardHolderManager.Instance.opponentCardHolder;
+
+        // Number cards played into a side's number holder, as a played card arrives there (main skill: a 6 of the
+        // combat hero's trait; sub skill: two 1s); the holder emptied first.
+        private static void Numbers(bool player, params string[] assets)
+        {
+            CardHolder holder = Numbers(player);
+            foreach (Transform container in Enumerable.Range(0, holder.transform.childCount).Select(i => holder.transform.GetChild(i)).ToArray())
+            {
+                container.SetParent(null);
+            }
+            holder.Cards().Clear();
+            foreach (string asset in assets)
+            {
+                Table.Give(asset, player).slot.GetDroppedToNewParent_Server(holder);
+            }
+            Play.Until(() => holder.transform.childCount == assets.Length, 5);
+        }
+
+        // The card's handlers of TurnManager.OnPhaseChanged, as the phase's start calls them.
+        private static void AtPhase(Card card, Phase phase)
+        {
+            var changed = (Action<Phase>)typeof(TurnManager).GetField("OnPhaseChanged", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(TurnManager.Instance);
+            foreach (Action<Phase> handler in changed.GetInvocationList().Where(handler => handler.Target == card))
+            {
+                handler(phase);
+            }
+        }
+
+        // The combat phase: the card is among its effects, and uses it.
+        private static void AtCombat(Card card)
+        {
+            Assert.Contains(card, TurnManager.Instance.cardEffectsOnCombatCalculationList);
+            Table.Run(card.UseAbilityOnCombatPhase(), 0);
+        }
+
+        private static string Popup()
+        {
+            Transform ui = UIManager.Instance.transform;
+            return ui.GetChild(ui.childCount - 1).GetComponentInChildren<TMP_Text>().text;
+        }
+
+        private static string Note() => Play.Text("NotificationText_Text");
+
+        [Fact]
+        public void PowerSkillsOfBothSides()
+        {
+            // KhuongLangThan (the opponent's, resolved here): main skill doubles the power, sub skill gives it a
+            // virtual life point; each skill costs 2 power.
+            HeroCard khuong = Table.Hero("KhuongLangThan", false);
+            Numbers(false, "NumberCard_Human_6");
+            Table.Powers(0, 7);
+            Table.Run(khuong.PerformEffect());
+            Assert.Equal(10, Table.Theirs);
+            Numbers(false, "NumberCard_Human_1", "NumberCard_Human_1");
+            Table.Powers(0, 10);
+            Table.Run(khuong.PerformEffect());
+            Assert.Equal((8, 1), (Table.Theirs, ((KhuongLangThan)khuong).virtualHealth));
+
+            // NgoCong drains 1 health from an ally (not an enemy) for 4 power, 8 from a Demon, shown in a popup.
+            HeroCard ngoCong = Table.Hero("NgoCong"), demon = Table.Hero("TamViHo");
+            Table.Run(((ITarget)ngoCong).ChooseTarget(Table.Hero("AnLacTru", false)));
+            Assert.Equal("Mục tiêu phải là tướng đồng minh", Note());
+            Table.Run(((ITarget)ngoCong).ChooseTarget(demon));
+            Table.Powers(1, 0);
+            Table.Run(ngoCong.PerformEffect(), 0.1);
+            Assert.Equal((7, 1), (Table.Mine, demon.cardData.health));
+            Assert.Equal("+8", Popup());
+            demon.cardData.health = 2;
+
+            // CamLacTienNgu copies a non-combat hero's skill: CuuDaTuong's, power by the Humans of both sides.
+            HeroCard camLac = Table.MakeHero("CamLacTienNgu");
+            Play.Frames(0.1);
+            Table.Run(((ITarget)camLac).ChooseTarget(CombatManager.Instance.GetPlayerHeroCard()));
+            Assert.Equal("Target must be a non-combat hero", Note());
+            HeroCard cuuDa = Table.Hero("CuuDaTuong", false);
+            Table.Run(((ITarget)camLac).ChooseTarget(cuuDa));
+            Table.Powers(0, 0);
+            Table.Run(camLac.PerformEffect(), 0);
+            Assert.Equal((1, false), (Table.Mine, cuuDa.cardData.isPlayer));
+        }
+
+        [Fact]
+        public void NhatGiacTrungCopiesASlainHeroesSkill()
+        {
+            HeroCard nhatGiac = Table.MakeHero("NhatGiacTrung"), cuuDa = Table.Hero("CuuDaTuong", false);
+            Play.Frames(0.1);
+            Assert.Equal("Ngươi phải có trên 5 máu và có tướng đã tử trận", Table.Refusal(nhatGiac));
+            cuuDa.isDead = true;
+            Assert.Null(Table.Refusal(nhatGiac));
+            Table.Run(((ITarget)nhatGiac).ChooseTarget(Table.Hero("TamViHo")));
+            Assert.Equal("Target must be dead hero", Note());
+            cuuDa.isDead = false;
+
+            // A slain hero with a target (HoaLongKhuyen) opens the skill popup to choose its target as this side's.
+            HeroCard hound = Table.Hero("HoaLongKhuyen", false);
+            hound.isDead = true;
+            Table.Run(((ITarget)nhatGiac).ChooseTarget(hound));
+            Table.Run(nhatGiac.PerformEffect(), 0);
+            Assert.Equal((hound, true, true), (SkillPopupCanvas.Instance.selectedCard, SkillPopupCanvas.Instance.canChooseTarget, hound.cardData.isPlayer));
+            SkillPopupCanvas.Instance.Hide();
+            SkillPopupCanvas.Instance.canChooseTarget = hound.isDead = hound.cardData.isPlayer = false;
+        }
+
+        [Fact]
+        public void SkillsOnTheOpponentsHeroes()
+        {
+            // AnLacTru (the opponent's) stuns this side's combat hero for 3 rounds (and the one starting).
+            HeroCard mine = CombatManager.Instance.GetPlayerHeroCard();
+            Table.Run(Table.Hero("AnLacTru", false).PerformEffect());
+            Assert.False(mine.FreeFromDebuff());
+            Assert.Equal("This card got stunned for 4 rounds", Note());
+            Assert.Equal("Stunned", Popup());
+            mine.cardData.cardDebuffList.Clear();
+
+            // HoaLongKhuyen (the opponent's) hunts the hero it chose (42): the hunted one loses health as it attacks.
+            HeroCard hound = Table.Hero("HoaLongKhuyen", false), prey = Table.Hero("TienLinhMoc");
+            Table.Run(((ITarget)hound).ChooseTarget(prey));
+            Assert.Equal("Mục tiêu phải là tướng đối phương", Note());
+            ((ITarget)hound).ClientRPC_ChooseTarget(prey);
+            Table.Run(hound.PerformEffect());
+            Assert.Equal(1, ((IHuntedHandler)prey).huntMarkCount);
+            ((IHuntedHandler)prey).huntMarkCount = 0;
+
+            // SongHaiNgu (the opponent's) main skill kills a non-combat hero of this side.
+            HeroCard songHai = Table.MakeHero("SongHaiNgu", false);
+            Play.Frames(0.1);
+            Table.Run(((ITarget)songHai).ChooseTarget(prey));
+            Assert.Equal("Target must be opponent non-combat hero", Note());
+            ((ITarget)songHai).ClientRPC_ChooseTarget(prey);
+            Numbers(false, "NumberCard_Human_6");
+            Table.Run(songHai.PerformEffect());
+            Assert.True(prey.isDead);
+            prey.Revive();
+            prey.cardData.health = 2;
+
+            // ThaiLongNuong destroys two of the opponent's spells (and sends each death, 24).
+            HeroCard thaiLong = Table.MakeHero("ThaiLongNuong");
+            Card first = Table.Give("CuongHoa", false), second = Table.Give("SongLoiKiem", false);
+            Table.Run(((ITarget)thaiLong).ChooseTarget(Table.Give("CuongHoa")));
+            Assert.Equal("Target must be opponent spell card", Note());
+            Table.Run(((ITarget)thaiLong).ChooseTarget(first));
+            Table.Run(((ITarget)thaiLong).ChooseTarget(second));
+            Table.Run(thaiLong.PerformEffect());
+            Assert.True(first.isDead && second.isDead);
+        }
+
+        [Fact]
+        public void SkillsThatActAtRoundStartOrInCombat()
+        {
+            // TamViHo bleeds the opponent 1 a round; DuongThienDieu adds 1 power in each attacking combat, and,
+            // used again, doubles the Fire heroes' effects (TamViHo's bleed).
+            HeroCard tamVi = Table.Hero("TamViHo"), duong = Table.Hero("DuongThienDieu");
+            Table.Run(tamVi.PerformEffect());
+            int health = Table.OpponentHealth.health;
+            AtPhase(tamVi, Phase.Draw);
+            Assert.Equal(health - 1, Table.OpponentHealth.health);
+            Table.Run(duong.PerformEffect());
+            CombatManager.Instance.SetAttackState_Player();
+            AtPhase(duong, Phase.CombatCalculation);
+            Table.Powers(3, 0);
+            AtCombat(duong);
+            Assert.Equal(4, Table.Mine);
+            Table.Run(duong.PerformEffect());
+            AtPhase(tamVi, Phase.Draw);
+            Assert.Equal(health - 3, Table.OpponentHealth.health);
+            ((TamViHo)tamVi).isTriggered = false;
+            ((DuongThienDieu)duong).isTriggeredFirstTime = ((DuongThienDieu)duong).isTriggeredSecondTime = false;
+            ((DuongThienDieu)duong).fireHeroPowerMultiplier = 1;
+            TurnManager.Instance.RemoveOnCombatCalculationPhaseEffects(duong);
+
+            // ChauPhongMa (the opponent's) main skill brings both powers down to 1 in each combat for 5 rounds.
+            HeroCard chau = Table.Hero("ChauPhongMa", false);
+            Numbers(false, "NumberCard_Human_6");
+            Table.Run(chau.PerformEffect());
+            Table.Powers(6, 9);
+            AtCombat(chau);
+            Assert.Equal((1, 1, 4), (Table.Mine, Table.Theirs, ((ChauPhongMa)chau).roundsRemaining));
+            Assert.Equal("-8", Popup());
+            TurnManager.Instance.RemoveOnCombatCalculationPhaseEffects(chau);
+
+            // TayNamThanHau: 3 power to an attacking Fairy combat hero in each combat, for 5 rounds.
+            HeroCard tayNam = Table.MakeHero("TayNamThanHau"), fairy = Table.Hero("TienLinhMoc"), ngoCong = CombatManager.Instance.GetPlayerHeroCard();
+            Table.Run(tayNam.PerformEffect());
+            Table.Powers(0, 0);
+            AtCombat(tayNam);
+            Assert.Equal(0, Table.Mine);
+            CombatManager.Instance.SetPlayerHeroCard(fairy);
+            AtCombat(tayNam);
+            AtPhase(tayNam, Phase.Draw);
+            Assert.Equal((3, 4), (Table.Mine, ((TayNamThanHau)tayNam).roundsRemaining));
+            CombatManager.Instance.SetPlayerHeroCard(ngoCong);
+            TurnManager.Instance.RemoveOnCombatCalculationPhaseEffects(tayNam);
+
+            // ThietDuongLang: after a round, gains 2 power (up to 6) in each defending combat, spent on the next attack.
+            HeroCard thiet = Table.MakeHero("ThietDuongLang");
+            Table.Run(thiet.PerformEffect());
+            CombatManager.Instance.SetDefenseState_Player();
+            Table.Powers(0, 0);
+            for (int i = 0; i < 5; i++)
+            {
+                AtCombat(thiet);
+            }
+            CombatManager.Instance.SetAttackState_Player();
+            AtCombat(thiet);
+            Assert.Equal((6, false), (Table.Mine, ((ThietDuongLang)thiet).isTriggered));
+            TurnManager.Instance.RemoveOnCombatCalculationPhaseEffects(thiet);
+        }
+
+        [Fact]
+        public void MainAndSubSkillsOfThisSide()
+        {
+            // With a 6 of the combat hero's trait (NgoCong, Demon): TienLinhMoc heals 10 and defends; SonDaNhan
+            // summons a chosen ally into combat.
+            HeroCard tien = Table.Hero("TienLinhMoc"), son = Table.Hero("SonDaNhan"), ally = Table.Hero("TamViHo");
+            Numbers(true, "NumberCard_Demon_6");
+            int health = Table.Health.health;
+            CombatManager.Instance.SetAttackState_Player();
+            Table.Run(tien.PerformEffect());
+            Assert.Equal((health + 10, CombatManager.State.Defense), (Table.Health.health, CombatManager.Instance.playerState));
+            Table.Run(((ITarget)son).ChooseTarget(Table.Hero("AnLacTru", false)));
+            Assert.Equal("You can only summon another alive allied hero", Note());
+            Table.Run(((ITarget)son).ChooseTarget(ally));
+            float y = ally.slot.transform.localPosition.y;
+            Table.Run(son.PerformEffect());
+            Assert.Equal((ally, y + 35), (CombatManager.Instance.additionalPlayerSelectedHeroCard, ally.slot.transform.localPosition.y));
+            ally.slot.transform.localPosition -= Vector3.up * 35;
+
+            // With two 1s: TienLinhMoc cleanses the debuffs of the non-Demons; SonDaNhan wants 3 Earth heroes (here
+            // one), and makes a protection card in hand, also in the opponent's (34).
+            Numbers(true, "NumberCard_Demon_1", "NumberCard_Demon_1");
+            Debuff stun = new Debuff { conditionName = "stunned", roundsRemaining = 2 };
+            tien.cardData.cardDebuffList.Add(stun);
+            ally.cardData.cardDebuffList.Add(stun);
+            Table.Run(tien.PerformEffect());
+            Assert.Equal((0, 1), (tien.cardData.cardDebuffList.Count, ally.cardData.cardDebuffList.Count));
+            ally.cardData.cardDebuffList.Clear();
+            Assert.NotNull(Table.Refusal(son));
+            Table.Run(son.PerformEffect(), 0.8);
+            Assert.NotNull(GameObject.Find("SpellCard_Player_SonDaNhanCreatedCard"));
+            match.Opponent.Shows("SpellCard_Enemy_SonDaNhanCreatedCard", "Face: ", "SpellCard_Enemy_SonDaNhanCreatedCard");
+
+            // NguuGiacVuong makes its protection card in hand (34 too).
+            Table.Run(Table.MakeHero("NguuGiacVuong").PerformEffect(), 0.8);
+            Assert.NotNull(GameObject.Find("SpellCard_Player_NguuGiacVuongCreatedCard"));
+
+            // ChauPhongMa's sub skill burns (Fire heroes of both sides) cards of the opponent's hand (24).
+            HeroCard chau = Table.MakeHero("ChauPhongMa");
+            Enumerable.Range(0, 5).Select(i => Table.Give("CuongHoa", false)).ToArray();
+            Play.Frames(0.6);
+            Transform enemyHand = CardHolderManager.Instance.opponentHand.transform;
+            Card[] hand = Enumerable.Range(0, enemyHand.childCount).Select(i => enemyHand.GetChild(i).GetChild(0).GetComponent<Card>()).ToArray();
+            Table.Run(chau.PerformEffect());
+            int fire = GameManager.Instance.playerCardManager.heroCards.Concat(GameManager.Instance.opponentCardManager.heroCards).Count(hero => hero.cardData.element == Element.Fire);
+            Assert.Equal(fire, hand.Count(card => card.isDead));
+            Numbers(true);
+        }
+    }
+}
