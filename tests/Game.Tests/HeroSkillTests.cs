@@ -62,6 +62,18 @@ namespace Game.Tests
 
         private static string Note() => Play.Text("NotificationText_Text");
 
+        // The card's refusal while each side has only its combat hero.
+        private static string AloneRefusal(Card card)
+        {
+            CardManager mine = GameManager.Instance.playerCardManager, theirs = GameManager.Instance.opponentCardManager;
+            var (myHeroes, theirHeroes) = (mine.heroCards, theirs.heroCards);
+            mine.heroCards = new() { CombatManager.Instance.GetPlayerHeroCard() };
+            theirs.heroCards = new() { CombatManager.Instance.GetOpponentHeroCard() };
+            string refusal = Table.Refusal(card);
+            (mine.heroCards, theirs.heroCards) = (myHeroes, theirHeroes);
+            return refusal;
+        }
+
         [Fact]
         public void PowerSkillsOfBothSides()
         {
@@ -79,6 +91,7 @@ namespace Game.Tests
 
             // NgoCong drains 1 health from an ally (not an enemy) for 4 power, 8 from a Demon, shown in a popup.
             HeroCard ngoCong = Table.Hero("NgoCong"), demon = Table.Hero("TamViHo");
+            Assert.Equal("Cần có tướng đồng minh không tham chiến để hút sinh lực", AloneRefusal(ngoCong));
             Table.Run(((ITarget)ngoCong).ChooseTarget(Table.Hero("AnLacTru", false)));
             Assert.Equal("Mục tiêu phải là tướng đồng minh", Note());
             Table.Run(((ITarget)ngoCong).ChooseTarget(demon));
@@ -91,6 +104,7 @@ namespace Game.Tests
             // CamLacTienNgu copies a non-combat hero's skill: CuuDaTuong's, power by the Humans of both sides.
             HeroCard camLac = Table.MakeHero("CamLacTienNgu");
             Play.Frames(0.1);
+            Assert.Equal("Must have non-combat hero", AloneRefusal(camLac));
             Table.Run(((ITarget)camLac).ChooseTarget(CombatManager.Instance.GetPlayerHeroCard()));
             Assert.Equal("Target must be a non-combat hero", Note());
             HeroCard cuuDa = Table.Hero("CuuDaTuong", false);
@@ -145,6 +159,7 @@ namespace Game.Tests
             // SongHaiNgu (the opponent's) main skill kills a non-combat hero of this side.
             HeroCard songHai = Table.MakeHero("SongHaiNgu", false);
             Play.Frames(0.1);
+            Assert.Equal("Đối thủ không còn tướng không tham chiến", AloneRefusal(songHai));
             Table.Run(((ITarget)songHai).ChooseTarget(prey));
             Assert.Equal("Target must be opponent non-combat hero", Note());
             ((ITarget)songHai).ClientRPC_ChooseTarget(prey);
@@ -266,9 +281,9 @@ namespace Game.Tests
 
             // ChauPhongMa's sub skill burns (Fire heroes of both sides) cards of the opponent's hand (24).
             HeroCard chau = Table.MakeHero("ChauPhongMa");
-            Enumerable.Range(0, 5).Select(i => Table.Give("CuongHoa", false)).ToArray();
-            Play.Frames(0.6);
             Transform enemyHand = CardHolderManager.Instance.opponentHand.transform;
+            Card[] given = Enumerable.Range(0, 5).Select(i => Table.Give("CuongHoa", false)).ToArray();
+            Play.Until(() => given.All(card => card.transform.parent.parent == enemyHand));
             Card[] hand = Enumerable.Range(0, enemyHand.childCount).Select(i => enemyHand.GetChild(i).GetChild(0).GetComponent<Card>()).ToArray();
             Table.Run(chau.PerformEffect());
             int fire = GameManager.Instance.playerCardManager.heroCards.Concat(GameManager.Instance.opponentCardManager.heroCards).Count(hero => hero.cardData.element == Element.Fire);
