@@ -915,8 +915,15 @@ public class NakamaServer : MonoBehaviour
         UnityMainThreadDispatcher.Instance().Enqueue(() =>
         {
             var cardDataListHolder = JsonUtility.FromJson<CardDataListHolder>(Encoding.UTF8.GetString(matchState.State));
-            GameManager.Instance.GetCardDataListHolderFromServer(cardDataListHolder);
+            UnityMainThreadDispatcher.Instance().RunOnMainThread(AfterSceneLoad(() => GameManager.Instance.GetCardDataListHolderFromServer(cardDataListHolder)));
         });
+    }
+
+    // Play_Scene loads at the start of the next frame: the deck or heroes that come with the start of the match wait for it.
+    private static IEnumerator AfterSceneLoad(Action action)
+    {
+        yield return null;
+        action();
     }
     
     public async Task ServerRPC_SendHeroData(PlayerHeroCardData playerHeroCardData)
@@ -930,7 +937,7 @@ public class NakamaServer : MonoBehaviour
         UnityMainThreadDispatcher.Instance().Enqueue(() =>
         {
             var heroData = JsonUtility.FromJson<PlayerHeroCardData>(Encoding.UTF8.GetString(matchState.State));
-            GameManager.Instance.GetHeroCardDataListFromServer(heroData);
+            UnityMainThreadDispatcher.Instance().RunOnMainThread(AfterSceneLoad(() => GameManager.Instance.GetHeroCardDataListFromServer(heroData)));
         });
     }
 
