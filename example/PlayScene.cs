@@ -27,6 +27,7 @@ public static class PlayScene
         chainObject.AddComponent<Canvas>();
         ChainEffect chainPrefab = chainObject.AddComponent<ChainEffect>();
         Scenes.Set(chainPrefab, "image", chainObject.AddComponent<Image>());
+        Scenes.Text(chainObject, "Mark").gameObject.AddComponent<ChainFace>();
         AttackPowerPopup popupPrefab = Scenes.Ui<AttackPowerPopup>("AttackPowerPopup", prefabs);
         Scenes.Set(popupPrefab, "text", Scenes.Text(popupPrefab.gameObject, "Text"));
         Scenes.Set(popupPrefab, "image", Scenes.Ui<Image>("AttackPowerPopup_Image", popupPrefab.gameObject));
@@ -311,8 +312,8 @@ public static class PlayScene
     }
 }
 
-// What the screen draws of a card (sprites are blank here), for `show`: the card's name, a hero's health, and
-// "selected" when it is raised as a combat hero.
+// What the screen draws of a card (sprites are blank here), for `show`: the card's name, a hero's health,
+// "selected" when it is raised as a combat hero, and "face down" for a spell on the table that shows its back.
 public class CardFace : MonoBehaviour
 {
     private void Update()
@@ -320,7 +321,17 @@ public class CardFace : MonoBehaviour
         Card card = transform.parent.GetComponent<Card>();
         if (card != null)
         {
-            GetComponent<TMP_Text>().text = card.name + (card is HeroCard ? " health " + card.cardData.health : "") + (card.slot.GetCombatState() ? " selected" : "");
+            bool back = card is SpellCard && !card.slot.cardVisual.inHand && !card.slot.cardVisual.CardSprite().GetComponent<Image>().enabled;
+            GetComponent<TMP_Text>().text = card.name + (card is HeroCard ? " health " + card.cardData.health : "") + (card.slot.GetCombatState() ? " selected" : "") + (back ? " face down" : "");
         }
+    }
+}
+
+// What the screen draws of a chain mark, for `show`: its name ("Effect_# 1").
+public class ChainFace : MonoBehaviour
+{
+    private void Update()
+    {
+        GetComponent<TMP_Text>().text = transform.parent.name;
     }
 }
