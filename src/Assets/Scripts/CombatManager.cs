@@ -41,6 +41,7 @@ public class CombatManager : MonoBehaviour
         DontDestroyOnLoad(gameObject);
         TurnManager.Instance.OnPhaseChanged += Combat;
         TurnManager.Instance.OnPhaseChanged += SetCombatState;
+        SetCombatState(Phase.Draw);
     }
     #endregion
 
