@@ -17,6 +17,7 @@ namespace Game.Tests
     internal static class Play
     {
         private static WebApplication server;
+        private static NakamaServer client;
 
         public static void Boot()
         {
@@ -25,15 +26,22 @@ namespace Game.Tests
                 server = Task.Run(() => NakamaStub.Program.StartAsync(0)).GetAwaiter().GetResult();
                 Environment.SetEnvironmentVariable("NAKAMA_PORT", NakamaStub.Program.GetPort(server).ToString());
             }
-            if (NakamaServer.Instance != null)
-            {
-                // The last test's client leaves, so that no event of its socket reaches this one's scene.
-                var socket = (ISocket)typeof(NakamaServer).GetField("socket", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(NakamaServer.Instance);
-                Task.Run(() => socket.CloseAsync()).Wait();
-            }
+            Leave();
             Engine.Clear();
             Host.Boot();
             Until(() => NakamaServer.Instance != null);
+            client = NakamaServer.Instance;
+        }
+
+        // This client leaves the server, so that no event of its socket reaches a later test's scene.
+        public static void Leave()
+        {
+            if (client != null)
+            {
+                var socket = (ISocket)typeof(NakamaServer).GetField("socket", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(client);
+                Task.Run(() => socket.CloseAsync()).Wait();
+                client = null;
+            }
         }
 
         public static readonly string[] Heroes = { "NgoCong", "SonDaNhan", "TamViHo", "TienLinhMoc", "DuongThienDieu" };
@@ -181,6 +189,7 @@ namespace Game.Tests
 
         public void Dispose()
         {
+            Play.Leave();
             Type("quit");
             if (!process.WaitForExit(3000))
             {
