@@ -275,9 +275,12 @@ namespace Game.Tests
             Assert.NotNull(GameObject.Find("SpellCard_Player_SonDaNhanCreatedCard"));
             match.Opponent.Shows("SpellCard_Enemy_SonDaNhanCreatedCard", "Face: ", "SpellCard_Enemy_SonDaNhanCreatedCard");
 
-            // NguuGiacVuong makes its protection card in hand (34 too).
+            // NguuGiacVuong makes its protection card in hand (34 too); TruongXuanLoc makes this side regenerate (30).
             Table.Run(Table.MakeHero("NguuGiacVuong").PerformEffect(), 0.8);
             Assert.NotNull(GameObject.Find("SpellCard_Player_NguuGiacVuongCreatedCard"));
+            Assert.False(Table.Health.isRegenerating);
+            Table.Run(Table.MakeHero("TruongXuanLoc").PerformEffect());
+            Assert.True(Table.Health.isRegenerating);
 
             // ChauPhongMa's sub skill burns (Fire heroes of both sides) cards of the opponent's hand (24).
             HeroCard chau = Table.MakeHero("ChauPhongMa");
