@@ -24,19 +24,6 @@ namespace UnityEngine
             return Coroutines.Start(this, routine);
         }
 
-        public void StopCoroutine(Coroutine routine)
-        {
-            if (routine != null)
-            {
-                routine.stopped = true;
-            }
-        }
-
-        public void StopAllCoroutines()
-        {
-            Coroutines.StopAll(this);
-        }
-
         // Calls the named parameterless method of this behaviour after the delay (seconds of Time.time).
         public void Invoke(string methodName, float time)
         {

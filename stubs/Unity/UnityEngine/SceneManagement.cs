@@ -35,11 +35,6 @@ namespace UnityEngine.SceneManagement
             pending.Add(sceneName);
         }
 
-        public static Scene GetActiveScene()
-        {
-            return active;
-        }
-
         internal static void ProcessPendingLoads()
         {
             while (pending.Count > 0)

@@ -241,11 +241,6 @@ namespace UnityEngine
         public float y;
         public float z;
         public float w;
-
-        public static Quaternion identity
-        {
-            get { return new Quaternion { w = 1f }; }
-        }
     }
 
     [Serializable]
