@@ -23,6 +23,8 @@ public static class LoginScene
         Scenes.Set(server, "port", string.IsNullOrEmpty(port) ? 7350 : int.Parse(port));
         Scenes.Set(server, "key", "defaultkey");
 
+        Scenes.Root("Server").AddComponent<Server>();
+
         GameObject deck = Scenes.Root("PlayerDeckManager");
         deck.AddComponent<PlayerDeckManager>();
 

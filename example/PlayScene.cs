@@ -304,10 +304,11 @@ public static class PlayScene
         return box;
     }
 
-    // The deck Play_Scene gives GameManager: every number card and every spell that is not a created card, each once.
+    // The deck Play_Scene gives GameManager: every number card twice (so two 1s of a trait can meet for a sub skill)
+    // and every spell that is not a created card once.
     private static List<CardScriptableObjects> Deck()
     {
-        IEnumerable<string> numbers = Enum.GetNames(typeof(Cards.Trait)).SelectMany(trait => Enumerable.Range(1, 6).Select(power => $"NumberCard_{trait}_{power}"));
+        IEnumerable<string> numbers = Enum.GetNames(typeof(Cards.Trait)).SelectMany(trait => Enumerable.Range(1, 6).Select(power => $"NumberCard_{trait}_{power}")).SelectMany(card => new[] { card, card });
         IEnumerable<string> spells = typeof(SpellCard).Assembly.GetTypes().Where(t => t.IsSubclassOf(typeof(SpellCard)) && !t.IsAbstract && !t.Name.EndsWith("CreatedCard")).Select(t => t.Name).OrderBy(n => n);
         return numbers.Concat(spells).Select(n => Resources.Load<CardScriptableObjects>("ScriptableObjects/" + n)).ToList();
     }

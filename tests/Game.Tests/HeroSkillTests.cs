@@ -253,6 +253,11 @@ namespace Game.Tests
             CombatManager.Instance.SetAttackState_Player();
             Table.Run(tien.PerformEffect());
             Assert.Equal((health + 10, CombatManager.State.Defense), (Table.Health.health, CombatManager.Instance.playerState));
+            // The same skill on the other screen (the owner is the opponent there) heals and defends that side.
+            int theirs = HealthManager.Instance.opponentHealth.health;
+            CombatManager.Instance.SetAttackState_Opponent();
+            Table.Run(Table.MakeHero("TienLinhMoc", false).PerformEffect());
+            Assert.Equal((theirs + 10, CombatManager.State.Defense), (HealthManager.Instance.opponentHealth.health, CombatManager.Instance.opponentState));
             Table.Run(((ITarget)son).ChooseTarget(Table.Hero("AnLacTru", false)));
             Assert.Equal("You can only summon another alive allied hero", Note());
             Table.Run(((ITarget)son).ChooseTarget(ally));

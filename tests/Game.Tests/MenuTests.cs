@@ -114,6 +114,7 @@ namespace Game.Tests
 
             string name = Play.Text("PlayerInfoUI_Name");
             Assert.Equal(name, Play.Text("LeftPlayer_Name"));
+            Assert.Equal(room, Play.Text("LobbyPanel_RoomId"));
             creator.WaitFor("RightPlayer_Name: ", () => creator.Type("show LobbyPanel"), name);
             creator.WaitFor("LeftPlayer_Name: ", null, creatorName);
         }

@@ -144,6 +144,9 @@ namespace Game.Tests
 
             Play.Type("click HeroCard_Player_NgoCong");
             Assert.True(PopupShown());
+            // The popup shows the skill that will be used: the main skill with a 6, the sub skill with two 1s.
+            CardData ngoCong = Play.Find<Card>("HeroCard_Player_NgoCong").cardData;
+            Assert.Equal(numbers.Length == 1 ? "Kĩ năng chính: " + ngoCong.mainSkill : "Kĩ năng phụ: " + ngoCong.subSkill, Play.Text("SkillPopup_MainSkill_Text"));
             Play.Type("click CancelButton");
             Assert.False(PopupShown());
             Assert.True(Play.MyTurn);

@@ -31,7 +31,7 @@ public class TienLinhMoc : HeroCard
         }
         else
         {
-            CombatManager.Instance.SetAttackState_Opponent();
+            CombatManager.Instance.SetDefenseState_Opponent();
             HealthManager.Instance.opponentHealth.ChangeHealth(10);
         }
     }

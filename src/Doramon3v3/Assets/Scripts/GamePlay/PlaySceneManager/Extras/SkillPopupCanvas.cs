@@ -45,6 +45,7 @@ public class SkillPopupCanvas : MonoBehaviour
         selectedCard = card;
 
         heroCardImage.sprite = selectedCard.slot.cardVisual.CardSprite().GetSprite();
+        mainSkillBox.ShowSkillWhenChoosing(selectedCard.cardData);
 
         canvasGroup.DOFade(1, 0.35f);
         canvasGroup.blocksRaycasts = true;
@@ -67,6 +68,7 @@ public class SkillPopupCanvas : MonoBehaviour
 
         selectedCard = card;
         heroCardImage.sprite = selectedCard.slot.cardVisual.CardSprite().GetSprite();
+        mainSkillBox.ShowSkillWhenChoosing(selectedCard.cardData);
 
         canvasGroup.DOFade(1, 0.15f);
         canvasGroup.blocksRaycasts = true;
