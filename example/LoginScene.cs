@@ -23,7 +23,8 @@ public static class LoginScene
         Scenes.Set(server, "port", string.IsNullOrEmpty(port) ? 7350 : int.Parse(port));
         Scenes.Set(server, "key", "defaultkey");
 
-        Scenes.Root("Server").AddComponent<Server>();
+        GameObject botGame = Scenes.Root("Server");
+        botGame.AddComponent<Server>();
 
         GameObject deck = Scenes.Root("PlayerDeckManager");
         deck.AddComponent<PlayerDeckManager>();
@@ -80,7 +81,7 @@ public static class LoginScene
         lobby.rightPlayer = AddPlayerDisplay("RightPlayer", lobbyObject);
         menu.lobbyPanel = lobby;
 
-        foreach (GameObject root in new[] { dispatcher, serverObject, deck, lobbyScene, canvas })
+        foreach (GameObject root in new[] { dispatcher, serverObject, botGame, deck, lobbyScene, canvas })
         {
             root.SetActive(true);
         }
