@@ -72,15 +72,30 @@ public static class PlayerInput
         return word.Groups[1].Success ? word.Groups[1].Value : word.Value;
     }
 
-    // Among active objects, as GameObject.Find.
+    // Among active objects, as GameObject.Find; "PARENT/NAME" takes the NAME under PARENT (cards of one name).
     private static GameObject Find(string name)
     {
-        GameObject go = GameObject.Find(name);
+        int slash = name.LastIndexOf('/');
+        GameObject go = slash < 0 ? GameObject.Find(name) : Under(GameObject.Find(name.Substring(0, slash))?.transform, name.Substring(slash + 1));
         if (go == null)
         {
             Console.WriteLine("unknown object " + name);
         }
         return go;
+    }
+
+    private static GameObject Under(Transform parent, string name)
+    {
+        for (int i = 0; parent != null && i < parent.childCount; i++)
+        {
+            Transform child = parent.GetChild(i);
+            GameObject found = child.gameObject.activeInHierarchy && child.name == name ? child.gameObject : Under(child, name);
+            if (found != null)
+            {
+                return found;
+            }
+        }
+        return null;
     }
 
     // The raycaster skips what sits under a CanvasGroup that blocks no raycasts (hidden panels).
