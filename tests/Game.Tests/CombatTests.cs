@@ -155,8 +155,9 @@ namespace Game.Tests
             {
                 TheyAct(opponent, $"drag {theirs.Replace("_Enemy_", "_Player_")} Card_Deal_Section", "click SwitchTurnButton");
             }
-            NumberCard card = Play.Find<NumberCard>(theirs);
-            Play.Until(() => card.transform.parent.parent.name == "NumberCardHolder (Enemy)" && CombatManager.Instance.opponentPower.Power() == card.cardData.power);
+            // Their card in the holder (the deck holds two of each number card: its twin may still be in hand).
+            NumberCard card = null;
+            Play.Until(() => (card = GameObject.Find("NumberCardHolder (Enemy)").GetComponentInChildren<NumberCard>()) != null && card.name == theirs && CombatManager.Instance.opponentPower.Power() == card.cardData.power);
             Assert.Equal(CombatManager.State.Attack, CombatManager.Instance.opponentState);
         }
 
@@ -171,8 +172,8 @@ namespace Game.Tests
             Thread.Sleep(2000);
             opponent.Type("show NotificationText");
             Thread.Sleep(500);
-            opponent.WaitFor("NotificationText_Text: ", null, "No effects to resolve");
             Play.Until(() => Play.Text("NotificationText_Text") == "No effects to resolve");
+            opponent.WaitFor("NotificationText_Text: ", null, "No effects to resolve");
             Play.Until(() => Phase == Phase.CombatCalculation);
             opponent.Shows("UIManager", "UIManager_Text: ", "Phase: Tham chiến");
 
@@ -231,7 +232,7 @@ namespace Game.Tests
             Assert.Equal((false, true, 3), (health.isProtected, health.canPlaySpell, health.roundsRemainingForRegen));
             Assert.Equal((0, "0"), (CombatManager.Instance.playerPower.Power(), Play.Text("Player_Power")));
             Assert.Empty(CardHolderManager.Instance.playerNumberCardHolder.Cards());
-            Assert.Equal("Graveyard (Player)", GameObject.Find(six).transform.parent.parent.name);
+            Assert.Equal(six, GameObject.Find("Graveyard (Player)").GetComponentInChildren<Card>().name);
             Play.Until(() => Cards("Hand (Player)") == mine + 1 && Cards("Hand (Enemy)") == theirs + 1);
             string drawn = GameManager.Instance.playerCardManager.inHandCards.Last().name;
             opponent.Shows("Hand (Enemy)", "Face: ", drawn.Replace("_Player_", "_Enemy_"));
