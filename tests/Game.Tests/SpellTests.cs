@@ -64,7 +64,7 @@ namespace Game.Tests
             {
                 Card card = Give(number);
                 Play.Frames(1);
-                Play.Type($"drag {card.name} Card_Deal_Section");
+                Drag(card);
                 Play.Frames(1.5);
             }
             Play.Type("click SwitchTurnButton");
@@ -84,9 +84,10 @@ namespace Game.Tests
             Play.Until(() => Play.MyTurn, 30);
         }
 
+        // The card in hand, where its twin (the deck holds two of each number card) may already be played.
         private static void Drag(Card card)
         {
-            Play.Type($"drag {card.name} Card_Deal_Section");
+            Play.Type($"drag \"Hand (Player)/{card.name}\" Card_Deal_Section");
         }
 
         private static bool PopupShown()
@@ -210,11 +211,11 @@ namespace Game.Tests
 
             Drag(revive);
             Play.Until(() => DiscardManager.Instance.isDiscarding);
-            string[] discarded = Hand().Where(card => card != revive).Select(card => card.name).Take(2).ToArray();
-            Play.Type(discarded.Select(card => "click " + card).ToArray());
-            Play.Until(() => discarded.All(card => GameObject.Find(card).transform.parent.parent.name == "Graveyard (Player)"));
-            opponent.WaitFor("Face: ", () => opponent.Type("show \"SpellCardHolder (Enemy)\"", "show \"Graveyard (Enemy)\""), "SpellCard_Enemy_PhucSinhLien\nFace: " + discarded[0].Replace("_Player_", "_Enemy_"));
-            opponent.Shows("Graveyard (Enemy)", "Face: ", discarded[1].Replace("_Player_", "_Enemy_"));
+            Card[] discarded = Hand().Where(card => card != revive).DistinctBy(card => card.name).Take(2).ToArray();
+            Play.Type(discarded.Select(card => $"click \"Hand (Player)/{card.name}\"").ToArray());
+            Play.Until(() => discarded.All(card => card.transform.parent.parent.name == "Graveyard (Player)"));
+            opponent.WaitFor("Face: ", () => opponent.Type("show \"SpellCardHolder (Enemy)\"", "show \"Graveyard (Enemy)\""), "SpellCard_Enemy_PhucSinhLien\nFace: " + discarded[0].name.Replace("_Player_", "_Enemy_"));
+            opponent.Shows("Graveyard (Enemy)", "Face: ", discarded[1].name.Replace("_Player_", "_Enemy_"));
 
             Play.Type("click HeroCard_Player_SonDaNhan");
             Assert.Equal("Must be a slain allied hero", Note());
