@@ -21,20 +21,22 @@ namespace Game.Tests
         private static CardHolder Numbers(bool player) => player ? CardHolderManager.Instance.playerNumberCardHolder : CardHolderManager.Instance.opponentCardHolder;
 
         // Number cards played into a side's number holder, as a played card arrives there (main skill: a 6 of the
-        // combat hero's trait; sub skill: two 1s); the holder emptied first.
+        // combat hero's trait; sub skill: two 1s); the holder emptied first, into the graveyard. Returns once they
+        // are in and their power, which this path adds to the opponent's side, has landed.
         private static void Numbers(bool player, params string[] assets)
         {
             CardHolder holder = Numbers(player);
             foreach (Transform container in Enumerable.Range(0, holder.transform.childCount).Select(i => holder.transform.GetChild(i)).ToArray())
             {
-                container.SetParent(null);
+                GraveyardManager.Instance.SendToGraveyard(container.GetComponentInChildren<Card>());
             }
             holder.Cards().Clear();
+            int power = Table.Theirs + assets.Sum(asset => Table.Data(asset).power);
             foreach (string asset in assets)
             {
                 Table.Give(asset, player).slot.GetDroppedToNewParent_Server(holder);
             }
-            Play.Until(() => holder.transform.childCount == assets.Length, 5);
+            Play.Until(() => holder.transform.childCount == assets.Length && Table.Theirs == power, 5);
         }
 
         // The card's handlers of TurnManager.OnPhaseChanged, as the phase's start calls them.
