@@ -3,6 +3,7 @@ using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using Cards;
+using TMPro;
 using UnityEngine;
 using Xunit;
 using Object = UnityEngine.Object;
@@ -132,7 +133,10 @@ namespace Game.Tests
             }
 
             Play.Type($"drag {one} Card_Deal_Section");
-            Play.Until(() => Play.Text("AttackPowerPopup_Text") == "+1" && holder.transform.childCount == 1);
+            // The opponent's card, played just before, may show its own popup at the same time.
+            Transform ui = UIManager.Instance.transform;
+            Play.Until(() => Enumerable.Range(0, ui.childCount).Select(ui.GetChild).Any(popup => popup.GetComponent<AttackPowerPopup>() != null && popup.GetComponentInChildren<TMP_Text>().text == "+1"));
+            Play.Until(() => holder.transform.childCount == 1);
             Assert.Equal(1, CombatManager.Instance.playerPower.Power());
             Assert.Equal(CombatManager.State.Attack, CombatManager.Instance.playerState);
             // After a 1 of the combat hero's trait, only a second such 1 may follow (the pair of 1s opens the sub skill).

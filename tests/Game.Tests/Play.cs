@@ -56,7 +56,7 @@ namespace Game.Tests
         }
 
         // This client creates a room, a second client joins it; returns the second client once both are in
-        // Play_Scene and the dice have said who acts first.
+        // Play_Scene, the dice have said who acts first and this client has dealt both sides' five heroes.
         public static Opponent StartMatch()
         {
             Boot();
@@ -68,6 +68,7 @@ namespace Game.Tests
             opponent.Type("type JoinMatchInput " + NakamaServer.Instance.matchName, "click JoinMatchButton");
             Until(() => Text("NotificationText_Text")?.EndsWith("act first") == true, 30);
             opponent.WaitFor("NotificationText_Text: ", () => opponent.Type("show NotificationText"), MyTurn ? "Opponent act first" : "You act first");
+            Until(() => GameManager.Instance.playerCardManager.heroCards.Count == 5 && GameManager.Instance.opponentCardManager.heroCards.Count == 5, 30);
             return opponent;
         }
 

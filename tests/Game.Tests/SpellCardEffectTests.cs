@@ -16,7 +16,6 @@ namespace Game.Tests
         public CardMatch()
         {
             Opponent = Play.StartMatch();
-            Play.Until(() => GameManager.Instance.playerCardManager.heroCards.Count == 5 && GameManager.Instance.opponentCardManager.heroCards.Count == 5, 30);
             Table.Regain(Opponent);
         }
 
