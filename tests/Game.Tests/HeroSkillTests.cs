@@ -31,10 +31,11 @@ namespace Game.Tests
                 GraveyardManager.Instance.SendToGraveyard(container.GetComponentInChildren<Card>());
             }
             holder.Cards().Clear();
-            int power = Table.Theirs + assets.Sum(asset => Table.Data(asset).power);
-            foreach (string asset in assets)
+            Card[] cards = assets.Select(asset => Table.Give(asset, player)).ToArray();
+            int power = Table.Theirs + cards.Sum(card => card.cardData.power);
+            foreach (Card card in cards)
             {
-                Table.Give(asset, player).slot.GetDroppedToNewParent_Server(holder);
+                card.slot.GetDroppedToNewParent_Server(holder);
             }
             Play.Until(() => holder.transform.childCount == assets.Length && Table.Theirs == power, 5);
         }
