@@ -115,6 +115,13 @@ namespace Game.Tests
             Table.Powers(0, 0);
             Table.Run(camLac.PerformEffect(), 0);
             Assert.Equal((1, false), (Table.Mine, cuuDa.cardData.isPlayer));
+            // Its copy on the other screen takes the target sent (42); the hero it copies there, one of this side's, acts
+            // for the copier's side, then stays this side's.
+            HeroCard enemyCamLac = Table.MakeHero("CamLacTienNgu", false), ownCuuDa = Table.MakeHero("CuuDaTuong");
+            ((ITarget)enemyCamLac).ClientRPC_ChooseTarget(ownCuuDa);
+            Table.Powers(0, 0);
+            Table.Run(enemyCamLac.PerformEffect(), 0);
+            Assert.Equal((0, 1, true), (Table.Mine, Table.Theirs, ownCuuDa.cardData.isPlayer));
         }
 
         [Fact]
@@ -137,6 +144,14 @@ namespace Game.Tests
             Assert.Equal((hound, true, true), (SkillPopupCanvas.Instance.selectedCard, SkillPopupCanvas.Instance.canChooseTarget, hound.cardData.isPlayer));
             SkillPopupCanvas.Instance.Hide();
             SkillPopupCanvas.Instance.canChooseTarget = hound.isDead = hound.cardData.isPlayer = false;
+
+            // Its copy on the other screen: a slain hero of this side, copied there, stays this side's.
+            HeroCard enemyNhatGiac = Table.MakeHero("NhatGiacTrung", false), slain = Table.Hero("TienLinhMoc");
+            slain.isDead = true;
+            ((ITarget)enemyNhatGiac).ClientRPC_ChooseTarget(slain);
+            Table.Run(enemyNhatGiac.PerformEffect(), 0);
+            slain.isDead = false;
+            Assert.True(slain.cardData.isPlayer);
         }
 
         [Fact]
@@ -230,6 +245,23 @@ namespace Game.Tests
             CombatManager.Instance.SetPlayerHeroCard(ngoCong);
             TurnManager.Instance.RemoveOnCombatCalculationPhaseEffects(tayNam);
 
+            // DuongThienDieu and TayNamThanHau on the other screen, where the owner attacks with a Fairy (the copy of
+            // DuongThienDieu) and this side defends: each adds its power to that side.
+            HeroCard enemyDuong = Table.MakeHero("DuongThienDieu", false), enemyTayNam = Table.MakeHero("TayNamThanHau", false), anLac = CombatManager.Instance.GetOpponentHeroCard();
+            Table.Run(enemyDuong.PerformEffect());
+            Table.Run(enemyTayNam.PerformEffect());
+            CombatManager.Instance.SetOpponentHeroCard(enemyDuong);
+            CombatManager.Instance.SetDefenseState_Player();
+            CombatManager.Instance.SetAttackState_Opponent();
+            AtPhase(enemyDuong, Phase.CombatCalculation);
+            Table.Powers(0, 0);
+            AtCombat(enemyDuong);
+            AtCombat(enemyTayNam);
+            Assert.Equal((0, 4), (Table.Mine, Table.Theirs));
+            CombatManager.Instance.SetOpponentHeroCard(anLac);
+            TurnManager.Instance.RemoveOnCombatCalculationPhaseEffects(enemyDuong);
+            TurnManager.Instance.RemoveOnCombatCalculationPhaseEffects(enemyTayNam);
+
             // ThietDuongLang: after a round, gains 2 power (up to 6) in each defending combat, spent on the next attack.
             HeroCard thiet = Table.MakeHero("ThietDuongLang");
             Table.Run(thiet.PerformEffect());
@@ -256,11 +288,6 @@ namespace Game.Tests
             CombatManager.Instance.SetAttackState_Player();
             Table.Run(tien.PerformEffect());
             Assert.Equal((health + 10, CombatManager.State.Defense), (Table.Health.health, CombatManager.Instance.playerState));
-            // The same skill on the other screen (the owner is the opponent there) heals and defends that side.
-            int theirs = HealthManager.Instance.opponentHealth.health;
-            CombatManager.Instance.SetAttackState_Opponent();
-            Table.Run(Table.MakeHero("TienLinhMoc", false).PerformEffect());
-            Assert.Equal((theirs + 10, CombatManager.State.Defense), (HealthManager.Instance.opponentHealth.health, CombatManager.Instance.opponentState));
             Table.Run(((ITarget)son).ChooseTarget(Table.Hero("AnLacTru", false)));
             Assert.Equal("You can only summon another alive allied hero", Note());
             Table.Run(((ITarget)son).ChooseTarget(ally));
@@ -268,6 +295,21 @@ namespace Game.Tests
             Table.Run(son.PerformEffect());
             Assert.Equal((ally, y + 35), (CombatManager.Instance.additionalPlayerSelectedHeroCard, ally.slot.transform.localPosition.y));
             ally.slot.transform.localPosition -= Vector3.up * 35;
+
+            // The same skills on the other screen, where the owner is the opponent and the 6 (of AnLacTru's trait) is in
+            // the opponent's holder: TienLinhMoc heals and defends that side; SonDaNhan summons the ally sent (42).
+            HeroCard enemySon = Table.MakeHero("SonDaNhan", false), enemyAlly = Table.Hero("CuuDaTuong", false);
+            Numbers(true);
+            Numbers(false, "NumberCard_Human_6");
+            int theirs = HealthManager.Instance.opponentHealth.health;
+            CombatManager.Instance.SetAttackState_Opponent();
+            Table.Run(Table.MakeHero("TienLinhMoc", false).PerformEffect());
+            Assert.Equal((theirs + 10, CombatManager.State.Defense), (HealthManager.Instance.opponentHealth.health, CombatManager.Instance.opponentState));
+            ((ITarget)enemySon).ClientRPC_ChooseTarget(enemyAlly);
+            y = enemyAlly.slot.transform.localPosition.y;
+            Table.Run(enemySon.PerformEffect());
+            Assert.Equal(y - 35, enemyAlly.slot.transform.localPosition.y);
+            enemyAlly.slot.transform.localPosition += Vector3.up * 35;
 
             // With two 1s: TienLinhMoc cleanses the debuffs of the non-Demons; SonDaNhan wants 3 Earth heroes (here
             // one), and makes a protection card in hand, also in the opponent's (34).
@@ -279,6 +321,10 @@ namespace Game.Tests
             Assert.Equal((0, 1), (tien.cardData.cardDebuffList.Count, ally.cardData.cardDebuffList.Count));
             ally.cardData.cardDebuffList.Clear();
             Assert.NotNull(Table.Refusal(son));
+            // Its copy on the other screen (two 1s in the opponent's holder) makes no card there: the owner's is sent.
+            Numbers(false, "NumberCard_Human_1", "NumberCard_Human_1");
+            Table.Run(enemySon.PerformEffect(), 0.8);
+            Assert.Null(GameObject.Find("SpellCard_Player_SonDaNhanCreatedCard"));
             Table.Run(son.PerformEffect(), 0.8);
             Assert.NotNull(GameObject.Find("SpellCard_Player_SonDaNhanCreatedCard"));
             match.Opponent.Shows("SpellCard_Enemy_SonDaNhanCreatedCard", "Face: ", "SpellCard_Enemy_SonDaNhanCreatedCard");

@@ -150,12 +150,12 @@ namespace Game.Tests
             }
         }
 
-        // Runs this process's frames until the opponent prints a line starting with prefix, followed by value when
+        // Runs this process's frames until the opponent prints (from its line from on) a line starting with prefix, followed by value when
         // given (which may go on over the next lines), else by any text; returns the rest of that line. ask, when given, is done every 0.2 s until then.
-        public string WaitFor(string prefix, Action ask = null, string value = null, double seconds = 15)
+        public string WaitFor(string prefix, Action ask = null, string value = null, double seconds = 15, int from = 0)
         {
             string found = null;
-            int seen = 0;
+            int seen = from;
             double asked = -1;
             Stopwatch clock = Stopwatch.StartNew();
             Play.Until(() =>
@@ -186,6 +186,17 @@ namespace Game.Tests
         public void Shows(string name, string prefix, string value)
         {
             WaitFor(prefix, () => Type($"show \"{name}\""), value);
+        }
+
+        // What the opponent's screen shows under name now: the first line starting with prefix that it prints after this call.
+        public string Now(string name, string prefix)
+        {
+            int from;
+            lock (output)
+            {
+                from = output.Count;
+            }
+            return WaitFor(prefix, () => Type($"show \"{name}\""), from: from);
         }
 
         public void Dispose()

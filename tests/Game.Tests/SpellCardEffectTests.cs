@@ -122,9 +122,11 @@ namespace Game.Tests
             return Play.Text("NotificationText_Text");
         }
 
-        // Runs frames until the task (an effect, a target) is done, then a little more for what it starts.
+        // Runs frames until the task (an effect, a target) is done, then a little more for what it starts. Each is an
+        // action of this turn, whose 15 s timer begins again, as a card played stops it.
         public static void Run(Task task, double after = 0.3)
         {
+            Timer.Instance.StopTimer();
             Play.Until(() => task.IsCompleted, 20);
             task.GetAwaiter().GetResult();
             Play.Frames(after);
@@ -274,12 +276,23 @@ namespace Game.Tests
             Table.Run(cleanse.PerformEffect(), 1);
             Assert.True(mine.isDead && theirs.isDead && !cleanse.isDead);
 
-            // TrieuLucTinh: choosing a card puts it on the chain; resolved, the card dies.
-            Card strike = Table.Give("TrieuLucTinh"), victim = Table.Give("HoiSinhKhi", false);
+            // TrieuLucTinh: played, it opens the target popup; the card chosen is sent (42), and the confirm button puts
+            // it on the chain. Its copy on the other screen takes the target sent. Resolved, each kills its target.
+            Card strike = Table.Give("TrieuLucTinh"), enemyStrike = Table.Give("TrieuLucTinh", false), ownSpell = Table.Give("HoiSinhKhi");
+            HeroCard victim = Table.Hero("KhuongLangThan", false);
             Assert.Null(Table.Refusal(strike));
+            ((ITarget)strike).StartChoosingTarget();
+            Assert.Equal(strike, SkillPopupCanvas.Instance.selectedCard);
             Table.Run(((ITarget)strike).ChooseTarget(victim));
+            Assert.Empty(ChainManager.Instance.cardEffectsList);
+            SkillPopupCanvas.Instance.Hide();
+            ChainManager.Instance.SpawnChainEffect(strike);
+            ((ITarget)enemyStrike).ClientRPC_ChooseTarget(ownSpell);
+            ChainManager.Instance.SpawnChainEffect(enemyStrike);
             Table.Run(ChainManager.Instance.ResolveChain());
-            Assert.True(victim.isDead);
+            Assert.True(victim.isDead && ownSpell.isDead);
+            victim.Revive();
+            victim.cardData.health = 2;
 
             // TangMocThuong: the opponent's combat hero loses its spell shield, then dies.
             HeroCard enemy = CombatManager.Instance.GetOpponentHeroCard();
@@ -330,11 +343,16 @@ namespace Game.Tests
             GameManager.Instance.opponentCardManager.heroCards.ForEach(hero => hero.buffs.Clear());
 
             // KhienTruongSon wants two Human heroes (here one); in defence it lowers the attacker's power by the
-            // Humans of both sides, on the attacker's side (18).
+            // Humans of both sides, here and on the attacker's side (18). Its copy on the other screen, where that side
+            // defends too, sends nothing back.
             Card shield = Table.Give("KhienTruongSon");
             Assert.NotNull(Table.Refusal(shield));
+            Table.Powers(0, 0);
             Table.Run(shield.PerformEffect(), 0.5);
+            Assert.Equal(-5, Table.Theirs);
             match.Opponent.Shows("Player_Power", "Player_Power: ", "-5");
+            Table.Run(Table.Give("KhienTruongSon", false).PerformEffect(), 0.5);
+            Assert.Equal("-5", match.Opponent.Now("Player_Power", "Player_Power: "));
         }
     }
 }

@@ -84,7 +84,8 @@ public class NhatGiacTrung : HeroCard, ITarget
     private async Task CopyAbilityFromDeadHero()
     {
         HeroCard copiedCard = (HeroCard)target[0];
-        copiedCard.cardData.isPlayer = true;
+        bool isPlayer = copiedCard.cardData.isPlayer;
+        copiedCard.cardData.isPlayer = cardData.isPlayer;
         // If copied card is combat hero
         if (copiedCard is ITarget)
         {
@@ -100,7 +101,7 @@ public class NhatGiacTrung : HeroCard, ITarget
         {
             await copiedCard.PerformEffect();
             await Task.Delay(1000);
-            copiedCard.cardData.isPlayer = false;
+            copiedCard.cardData.isPlayer = isPlayer;
         }
     }
 }

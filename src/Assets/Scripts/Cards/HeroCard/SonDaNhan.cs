@@ -83,9 +83,9 @@ public class SonDaNhan : HeroCard, ITarget
         if (!CanPerform())
             return;
         await base.PerformEffect();
-        if (CardHolderManager.Instance.PlayerCanUseMainSkill())
+        if (cardData.isPlayer ? CardHolderManager.Instance.PlayerCanUseMainSkill() : CardHolderManager.Instance.OpponentCanUseMainSkill())
             SummonAnotherHero();
-        if (CardHolderManager.Instance.PlayerCanUseSubSkill())
+        if (cardData.isPlayer ? CardHolderManager.Instance.PlayerCanUseSubSkill() : CardHolderManager.Instance.OpponentCanUseSubSkill())
             CreateProtectionField();
         await ShowVisual_SendToServer();
     }
@@ -106,6 +106,8 @@ public class SonDaNhan : HeroCard, ITarget
     }
     private void CreateProtectionField()
     {
+        if (this.cardData.isPlayer == false)
+            return;
         CardManager cardManager = GameManager.Instance.playerCardManager;
         var cardInitializer = Object.Instantiate(cardManager.cardInitializer, cardManager.deck).transform.GetChild(0).GetComponent<CardInitializer>();
         var slot = cardInitializer.GetComponent<Slot>();

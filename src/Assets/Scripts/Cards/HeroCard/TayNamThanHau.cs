@@ -26,7 +26,7 @@ public class TayNamThanHau : HeroCard
     {
         if (roundsRemaining == 0)
             return;
-        if (CombatManager.Instance.playerState == CombatManager.State.Defense)
+        if ((cardData.isPlayer ? CombatManager.Instance.playerState : CombatManager.Instance.opponentState) == CombatManager.State.Defense)
             return;
         if (cardData.isPlayer)
         {

@@ -12,11 +12,11 @@ public class TienLinhMoc : HeroCard
         if (!CanPerform())
             return;
         await base.PerformEffect();
-        if (CardHolderManager.Instance.PlayerCanUseMainSkill())
+        if (cardData.isPlayer ? CardHolderManager.Instance.PlayerCanUseMainSkill() : CardHolderManager.Instance.OpponentCanUseMainSkill())
         {
             HealPlayer10();
         }
-        else if (CardHolderManager.Instance.PlayerCanUseSubSkill())
+        else if (cardData.isPlayer ? CardHolderManager.Instance.PlayerCanUseSubSkill() : CardHolderManager.Instance.OpponentCanUseSubSkill())
         {
             CleanseDebuff();
         }

@@ -30,12 +30,13 @@ public class KhienTruongSon : SpellCard
 
     private async void DecreaseAttackPower()
     {
-        if (CombatManager.Instance.playerState != CombatManager.State.Defense)
+        if (!cardData.isPlayer || CombatManager.Instance.playerState != CombatManager.State.Defense)
         {
             return;
         }
 
         int amount = HumanAlliedCards() + HumanOpponentCards();
+        CombatManager.Instance.opponentPower.ChangePower(-amount);
 
         ChangedPowerValue changedPower = new ChangedPowerValue
         {

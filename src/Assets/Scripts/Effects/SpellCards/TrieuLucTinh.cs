@@ -14,18 +14,29 @@ public class TrieuLucTinh : SpellCard, ITarget
     }
     public void StartChoosingTarget()
     {
+        if (!cardData.isPlayer)
+            return;
+        SkillPopupCanvas.Instance.ShowForChoosingTarget(this, true, true);
     }
 
     public async Task ChooseTarget(Card card)
     {
+        target.Clear();
         target.Add(card);
 
-        PlaySceneManager.Instance.chainManager.SpawnChainEffect(this);
-        await NakamaServer.Instance.ServerRPC_SpawnChainEffect(GetCardData());
+        NakamaServer.TargetChoosing choosedTarget = new NakamaServer.TargetChoosing
+        {
+            source = name,
+            target = target[0].name,
+        };
+
+        await NakamaServer.Instance.ServerRPC_ChooseTarget(choosedTarget);
     }
 
     public void ClientRPC_ChooseTarget(Card card)
     {
+        target.Clear();
+        target.Add(card);
     }
 
     public bool IsTargetValid(Card card)

@@ -57,10 +57,19 @@ public class CamLacTienNgu : HeroCard, ITarget
         target.Add(card);
 
         Debug.Log("target is " + target[0].name);
+
+        NakamaServer.TargetChoosing playerChoice = new NakamaServer.TargetChoosing
+        {
+            source = this.name,
+            target = target[0].name
+        };
+        await NakamaServer.Instance.ServerRPC_ChooseTarget(playerChoice);
     }
 
     public void ClientRPC_ChooseTarget(Card card)
     {
+        target.Clear();
+        target.Add(card);
     }
 
     public bool IsTargetValid(Card card)
@@ -95,7 +104,8 @@ public class CamLacTienNgu : HeroCard, ITarget
     private async Task CopyAbility()
     {
         HeroCard copiedCard = (HeroCard)target[0];
-        copiedCard.cardData.isPlayer = true;
+        bool isPlayer = copiedCard.cardData.isPlayer;
+        copiedCard.cardData.isPlayer = cardData.isPlayer;
 
         if (copiedCard is ITarget)
         {
@@ -115,7 +125,7 @@ public class CamLacTienNgu : HeroCard, ITarget
 
             await Task.Delay(1000);
 
-            copiedCard.cardData.isPlayer = false;
+            copiedCard.cardData.isPlayer = isPlayer;
         }
     }
 

@@ -22,7 +22,7 @@ public class DuongThienDieu : HeroCard
             return;
         }
 
-        if (CombatManager.Instance.GetState() == CombatManager.State.Defense)
+        if ((cardData.isPlayer ? CombatManager.Instance.GetState() : CombatManager.Instance.GetOpponentState()) == CombatManager.State.Defense)
         {
             return;
         }
@@ -43,7 +43,7 @@ public class DuongThienDieu : HeroCard
             return;
         }
 
-        if (CombatManager.Instance.GetState() == CombatManager.State.Defense)
+        if ((cardData.isPlayer ? CombatManager.Instance.GetState() : CombatManager.Instance.GetOpponentState()) == CombatManager.State.Defense)
         {
             return;
         }
