@@ -18,14 +18,14 @@ namespace Game.Tests
             Table.Regain(match.Opponent);
         }
 
-        private static CardHolder Numbers(bool player) => player ? CardHolderManager.Instance.playerNumberCardHolder : CardHolderManager.Instance.opponentCardHolder;
+        private static CardHolder Holder(bool player) => player ? CardHolderManager.Instance.playerNumberCardHolder : CardHolderManager.Instance.opponentCardHolder;
 
         // Number cards played into a side's number holder, as a played card arrives there (main skill: a 6 of the
         // combat hero's trait; sub skill: two 1s); the holder emptied first, into the graveyard. Returns once they
         // are in and their power, which this path adds to the opponent's side, has landed.
         private static void Numbers(bool player, params string[] assets)
         {
-            CardHolder holder = Numbers(player);
+            CardHolder holder = Holder(player);
             foreach (Transform container in Enumerable.Range(0, holder.transform.childCount).Select(i => holder.transform.GetChild(i)).ToArray())
             {
                 GraveyardManager.Instance.SendToGraveyard(container.GetComponentInChildren<Card>());
