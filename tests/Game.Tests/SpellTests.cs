@@ -63,7 +63,7 @@ namespace Game.Tests
             foreach (string number in numbers)
             {
                 Card card = Give(number);
-                Play.Frames(1);
+                OpponentHolds(opponent, card);
                 Drag(card);
                 Play.Frames(1.5);
             }
@@ -73,6 +73,17 @@ namespace Game.Tests
             OpponentPasses(opponent, "UIManager", "UIManager_Text: ", $"Phase: {phase}\nTurn: Người chơi");
             Play.Until(() => TurnManager.Instance.currentPhase == Phase.SpellCard && Play.MyTurn, 30);
             return opponent;
+        }
+
+        // Once these cards are drawn here and the opponent's hand shows them, which a card given here reaches only at the end
+        // of its draw there, they can be played: played before, one would get back its in-hand state there.
+        private static void OpponentHolds(Opponent opponent, params Card[] cards)
+        {
+            Play.Frames(1);
+            foreach (Card card in cards)
+            {
+                opponent.Shows("Hand (Enemy)", "Face: ", card.cardData.CardName().Replace("Player", "Enemy"));
+            }
         }
 
         // Once the opponent shows what this client's last move sent after passing the turn (so it has the turn),
@@ -105,7 +116,7 @@ namespace Game.Tests
         {
             using Opponent opponent = ToSpellPhase("NumberCard_Demon_6");
             Card burst = Give("SongLoiKiem"), counter = Give("PhaTuTran"), setup = Give("GiaiChuThuat"), continuous = Give("NguuGiacVuongCreatedCard");
-            Play.Frames(1);
+            OpponentHolds(opponent, burst, counter, setup, continuous);
 
             HealthManager.Instance.playerHealth.canPlaySpell = false;
             Drag(burst);
@@ -168,7 +179,7 @@ namespace Game.Tests
         {
             using Opponent opponent = ToSpellPhase("NumberCard_Demon_6");
             Card swap = Give("HoanLucBinh"), purge = Give("GiaiChuThuat");
-            Play.Frames(1);
+            OpponentHolds(opponent, swap, purge);
             Drag(swap);
             OpponentPasses(opponent, "SpellCardHolder (Enemy)", "Face: ", "SpellCard_Enemy_HoanLucBinh face down");
             Play.Type($"click {swap.name}", "click HeroCard_Player_TamViHo", "click ConfirmButton");
@@ -199,7 +210,7 @@ namespace Game.Tests
             _ = slain.Die();
             _ = NakamaServer.Instance.ServerRPC_CardDie(slain.cardData);
             Card revive = Give("PhucSinhLien");
-            Play.Frames(1);
+            OpponentHolds(opponent, revive);
 
             Drag(revive);
             opponent.Shows("SpellCardHolder (Enemy)", "Face: ", "SpellCard_Enemy_PhucSinhLien face down");
