@@ -220,6 +220,8 @@ namespace Game.Tests
             Assert.Equal("Hand (Player)", revive.transform.parent.parent.name);
             opponent.Shows("Hand (Enemy)", "Face: ", "SpellCard_Enemy_PhucSinhLien");
 
+            // The checks of the other screen take this turn's 15 s; its timer begins again, as a card played stops it.
+            Timer.Instance.StopTimer();
             Drag(revive);
             Play.Until(() => DiscardManager.Instance.isDiscarding);
             Card[] discarded = Hand().Where(card => card != revive).DistinctBy(card => card.name).Take(2).ToArray();
