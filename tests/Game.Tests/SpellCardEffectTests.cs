@@ -251,6 +251,8 @@ namespace Game.Tests
             Assert.Equal(200, Table.OpponentHealth.spellDisabledRounds);
             Table.Run(curse.Die());
             Assert.True(Table.OpponentHealth.canPlaySpell);
+            Assert.True(curse.isDead);
+            Play.Until(() => curse.transform.parent.parent.name == "Graveyard (Player)");
         }
 
         [Fact]

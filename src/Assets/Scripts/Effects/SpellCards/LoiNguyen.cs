@@ -59,6 +59,8 @@ public class LoiNguyen : SpellCard
 
     public override async Task Die()
     {
+        await base.Die();
+
         if (cardData.isPlayer)
         {
             HealthManager.Instance.opponentHealth.canPlaySpell = true;
