@@ -125,7 +125,9 @@ namespace Game.Tests
                 Refused(one, 0);
                 GameManager.Instance.isSpecialCase = false;
             });
-            string theirs = GameObject.Find("Hand (Enemy)").GetComponentInChildren<NumberCard>().name;
+            NumberCard dealt = null;
+            Play.Until(() => (dealt = GameObject.Find("Hand (Enemy)").GetComponentInChildren<NumberCard>()) != null);
+            string theirs = dealt.name;
             bool played = !Play.MyTurn;
             if (played)
             {
