@@ -41,7 +41,7 @@ namespace Game.Tests
         }
 
         // The card's handlers of TurnManager.OnPhaseChanged, as the phase's start calls them.
-        private static void AtPhase(Card card, Phase phase)
+        internal static void AtPhase(Card card, Phase phase)
         {
             var changed = (Action<Phase>)typeof(TurnManager).GetField("OnPhaseChanged", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(TurnManager.Instance);
             foreach (Action<Phase> handler in changed.GetInvocationList().Where(handler => handler.Target == card))

@@ -295,6 +295,16 @@ namespace Game.Tests
             Assert.True(victim.isDead && ownSpell.isDead);
             victim.Revive();
             victim.cardData.health = 2;
+            // Spent, it leaves for the graveyard at the next Draw; one killed on the chain (as PhaTuTran kills it)
+            // destroys nothing.
+            HeroSkillTests.AtPhase(strike, Phase.Draw);
+            Play.Until(() => strike.transform.parent.parent.name == "Graveyard (Player)");
+            Card cancelled = Table.Give("TrieuLucTinh", false);
+            ((ITarget)cancelled).ClientRPC_ChooseTarget(victim);
+            ChainManager.Instance.SpawnChainEffect(cancelled);
+            Table.Run(cancelled.Die());
+            Table.Run(ChainManager.Instance.ResolveChain());
+            Assert.False(victim.isDead);
 
             // TangMocThuong: the opponent's combat hero loses its spell shield, then dies.
             HeroCard enemy = CombatManager.Instance.GetOpponentHeroCard();

@@ -52,6 +52,13 @@ public class TrieuLucTinh : SpellCard, ITarget
 
     public override async Task PerformEffect()
     {
+        if (!CanPerform())
+        {
+            return;
+        }
+
+        await base.PerformEffect();
+
         Debug.Log(GetCardData().name + " start perform effect animation");
         await Task.Delay(1000);
         await target[0].Die();
