@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Reflection;
 using System.Threading;
 using System.Threading.Tasks;
 using Cards;
@@ -172,6 +173,8 @@ namespace Game.Tests
         {
             using var opponent = Play.StartMatch();
             PickHeroes(opponent);
+            // As a won round leaves it: a draw is no win.
+            typeof(CombatManager).GetField("combatResult", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(CombatManager.Instance, true);
             PassTo(opponent, Phase.Effect);
 
             // This client lags: the opponent has resolved its empty chain and waits on this one.
@@ -186,6 +189,7 @@ namespace Game.Tests
             Play.Until(() => Phase == Phase.PreCombat, 20);
             Assert.Equal((30, 30), (HealthManager.Instance.GetPlayersHealth(), HealthManager.Instance.GetOpponentsHealth()));
             Assert.Equal((2, 2), (Play.Find<HeroCard>("HeroCard_Player_NgoCong").cardData.health, Play.Find<HeroCard>("HeroCard_Enemy_AnLacTru").cardData.health));
+            Assert.False(Assert.Single(RoundManager.Instance.roundData).playerRound.win);
         }
 
         [Fact]

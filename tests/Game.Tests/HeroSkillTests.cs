@@ -290,6 +290,10 @@ namespace Game.Tests
             Assert.Equal((health + 10, CombatManager.State.Defense), (Table.Health.health, CombatManager.Instance.playerState));
             Table.Run(((ITarget)son).ChooseTarget(Table.Hero("AnLacTru", false)));
             Assert.Equal("You can only summon another alive allied hero", Note());
+            ally.isDead = true;
+            Table.Run(((ITarget)son).ChooseTarget(ally));
+            ally.isDead = false;
+            Assert.Empty(((ITarget)son).target);
             Table.Run(((ITarget)son).ChooseTarget(ally));
             float y = ally.slot.transform.localPosition.y;
             Table.Run(son.PerformEffect());

@@ -32,7 +32,9 @@ namespace Game.Tests
             Assert.Equal(2, duel.GameData.PlayerDatas.Length);
             Assert.All(duel.GameData.PlayerDatas, player => Assert.Equal(30, player.LifePoint));
             Assert.Equal(10, duel.GetPlayerData(duel.UserPlayerIdx).Hands.Count);
-            Assert.Empty(duel.GetPlayerData(duel.OppPlayerIdx).Hands);
+            // The opponent draws as many, unknown to this side, from a deck like this side's.
+            Assert.Equal(10, duel.GetPlayerData(duel.OppPlayerIdx).Hands.Count);
+            Assert.Equal(duel.GetPlayerData(duel.UserPlayerIdx).DrawPileNumber, duel.GetPlayerData(duel.OppPlayerIdx).DrawPileNumber);
 
             var output = new StringWriter();
             var console = Console.Out;

@@ -4,6 +4,7 @@ using System.Reflection;
 using System.Threading.Tasks;
 using Cards;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 namespace Game.Tests
@@ -225,8 +226,19 @@ namespace Game.Tests
             Assert.Equal(5, Table.Health.virtualHealth);
             Table.Health.virtualHealth = 0;
 
-            Table.Run(Table.Give("NguuGiacVuongCreatedCard", false).PerformEffect());
+            Card field = Table.Give("NguuGiacVuongCreatedCard", false);
+            Table.Run(field.PerformEffect());
             Assert.True(Table.OpponentHealth.isProtected && !Table.Health.isProtected);
+            // Used, it dies (flips) at the next Draw, and no later Draw reaches it.
+            Image face = field.slot.cardVisual.CardSprite().GetComponent<Image>();
+            bool shown = face.enabled;
+            HeroSkillTests.AtPhase(field, Phase.Draw);
+            HeroSkillTests.AtPhase(field, Phase.Draw);
+            Play.Frames(0.3);
+            Assert.NotEqual(shown, face.enabled);
+            // The opponent's SonDaNhanCreatedCard protects that side, and leaves this side's turn alone.
+            Table.Run(Table.Give("SonDaNhanCreatedCard", false).PerformEffect());
+            Assert.True(!Table.Health.isProtected && Play.MyTurn);
             // SonDaNhanCreatedCard protects this side, sends it (33) and passes the turn.
             Table.Run(Table.Give("SonDaNhanCreatedCard").PerformEffect());
             Assert.True(Table.Health.isProtected);
@@ -299,6 +311,13 @@ namespace Game.Tests
             // destroys nothing.
             HeroSkillTests.AtPhase(strike, Phase.Draw);
             Play.Until(() => strike.transform.parent.parent.name == "Graveyard (Player)");
+            // Dead, it stays as it lies at a later Draw.
+            Play.Frames(0.3);
+            Image back = strike.slot.cardVisual.CardSprite().GetComponent<Image>();
+            bool faceDown = !back.enabled;
+            HeroSkillTests.AtPhase(strike, Phase.Draw);
+            Play.Frames(0.3);
+            Assert.Equal(faceDown, !back.enabled);
             Card cancelled = Table.Give("TrieuLucTinh", false);
             ((ITarget)cancelled).ClientRPC_ChooseTarget(victim);
             ChainManager.Instance.SpawnChainEffect(cancelled);
@@ -352,6 +371,13 @@ namespace Game.Tests
             Assert.Null(Table.Refusal(armour));
             Table.Run(armour.PerformEffect());
             Assert.All(GameManager.Instance.opponentCardManager.heroCards, hero => Assert.Equal(hero.cardData.trait.Contains(Trait.Dragon), hero.buffs.Any(buff => buff.buffType == Buff.BuffType.SpellShield)));
+            // The shield ends with its third round.
+            HeroCard dragon = Table.Hero("HoaLongKhuyen", false);
+            for (int round = 0; round < 3; round++)
+            {
+                HeroSkillTests.AtPhase(dragon, Phase.PreCombat);
+            }
+            Assert.Empty(dragon.buffs);
             GameManager.Instance.opponentCardManager.heroCards.ForEach(hero => hero.buffs.Clear());
 
             // KhienTruongSon wants two Human heroes (here one); in defence it lowers the attacker's power by the

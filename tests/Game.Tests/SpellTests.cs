@@ -134,6 +134,11 @@ namespace Game.Tests
             Drag(setup);
             Assert.Empty(ChainManager.Instance.cardEffectsList);
             OpponentPasses(opponent, "SpellCardHolder (Enemy)", "Face: ", "SpellCard_Enemy_GiaiChuThuat face down");
+            // A Setup card waits a round on the table: here, until the next Draw.
+            Play.Type($"click {setup.name}");
+            Assert.Equal("You must wait for 1 round to use this card", Note());
+            Assert.False(PopupShown());
+            HeroSkillTests.AtPhase(setup, Phase.Draw);
             Play.Type($"click {setup.name}");
             Assert.True(PopupShown());
             Play.Type("click ConfirmButton");
@@ -182,10 +187,12 @@ namespace Game.Tests
             OpponentHolds(opponent, swap, purge);
             Drag(swap);
             OpponentPasses(opponent, "SpellCardHolder (Enemy)", "Face: ", "SpellCard_Enemy_HoanLucBinh face down");
+            HeroSkillTests.AtPhase(swap, Phase.Draw);
             Play.Type($"click {swap.name}", "click HeroCard_Player_TamViHo", "click ConfirmButton");
             OpponentPasses(opponent, "Chain_Section", "ChainEffect_Mark: ", "Effect_# 1");
             Drag(purge);
             OpponentPasses(opponent, "SpellCardHolder (Enemy)", "Face: ", "SpellCard_Enemy_GiaiChuThuat face down");
+            HeroSkillTests.AtPhase(purge, Phase.Draw);
             Play.Type($"click {purge.name}", "click ConfirmButton");
             OpponentPasses(opponent, "Chain_Section", "ChainEffect_Mark: ", "Effect_# 2");
 
@@ -227,6 +234,7 @@ namespace Game.Tests
             Card[] discarded = Hand().Where(card => card != revive).DistinctBy(card => card.name).Take(2).ToArray();
             Play.Type(discarded.Select(card => $"click \"Hand (Player)/{card.name}\"").ToArray());
             Play.Until(() => discarded.All(card => card.transform.parent.parent.name == "Graveyard (Player)"));
+            Play.Until(() => DiscardManager.Instance.discardCards.Count == 0);
             opponent.WaitFor("Face: ", () => opponent.Type("show \"SpellCardHolder (Enemy)\"", "show \"Graveyard (Enemy)\""), "SpellCard_Enemy_PhucSinhLien\nFace: " + discarded[0].name.Replace("_Player_", "_Enemy_"));
             opponent.Shows("Graveyard (Enemy)", "Face: ", discarded[1].name.Replace("_Player_", "_Enemy_"));
 

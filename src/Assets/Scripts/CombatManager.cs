@@ -34,7 +34,7 @@ public class CombatManager : MonoBehaviour
     private void Awake()
     {
         Instance = this;
-        transform.SetParent(transform.root);
+        transform.SetParent(null);
     }
     private void Start()
     {
@@ -169,6 +169,8 @@ public class CombatManager : MonoBehaviour
         {
             Debug.Log("Player win this round");
 
+            combatResult = true;
+
             HealthManager.Instance.SetOpponentHealth(-playerPower.Power());
 
             return false;
@@ -179,6 +181,8 @@ public class CombatManager : MonoBehaviour
 
     private async void CalculateCombat()
     {
+        combatResult = false;
+
         if (IsProtected()) return;
 
         float playerPowerValue = playerPower.Power();

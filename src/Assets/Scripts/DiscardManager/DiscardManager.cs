@@ -85,6 +85,8 @@ public class DiscardManager : MonoBehaviour
 
             await discardCard.Die();
         }
+
+        discardCards.Clear();
     }
 
     public async void DiscardFromServer(NakamaServer.Discard discard)

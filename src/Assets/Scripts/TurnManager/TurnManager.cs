@@ -33,7 +33,7 @@ public class TurnManager : MonoBehaviour
 
     private void Awake()
     {
-        transform.SetParent(transform.root);
+        transform.SetParent(null);
         DontDestroyOnLoad(gameObject);
 
         Instance = this;

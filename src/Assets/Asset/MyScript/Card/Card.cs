@@ -55,7 +55,7 @@ public abstract class Card : MonoBehaviour, IDebuff, IPointerUpHandler, IPointer
         {
             debuff.DecrementRoundsRemaining();
         }
-        foreach (var buff in buffs)
+        foreach (var buff in buffs.ToArray())
         {
             buff.DecrementRoundsRemaining();
         }

@@ -12,10 +12,10 @@ public class NguuGiacVuong : HeroCard
         if (!CanPerform())
             return;
         await base.PerformEffect();
-        CreateAProtectionCardFor3Rounds();
+        await CreateAProtectionCardFor3Rounds();
         await ShowVisual_SendToServer();
     }
-    private async void CreateAProtectionCardFor3Rounds()
+    private async Task CreateAProtectionCardFor3Rounds()
     {
         if(this.cardData.isPlayer == false) 
             return;

@@ -63,7 +63,7 @@ public class SonDaNhan : HeroCard, ITarget
     }
     public bool IsTargetValid(Card card)
     {
-        if (card is not HeroCard || card == this || card.cardData.isPlayer == false)
+        if (card is not HeroCard || card == this || card.cardData.isPlayer == false || card.isDead)
         {
             Notification notification = new Notification
             {
@@ -86,7 +86,7 @@ public class SonDaNhan : HeroCard, ITarget
         if (cardData.isPlayer ? CardHolderManager.Instance.PlayerCanUseMainSkill() : CardHolderManager.Instance.OpponentCanUseMainSkill())
             SummonAnotherHero();
         if (cardData.isPlayer ? CardHolderManager.Instance.PlayerCanUseSubSkill() : CardHolderManager.Instance.OpponentCanUseSubSkill())
-            CreateProtectionField();
+            await CreateProtectionField();
         await ShowVisual_SendToServer();
     }
     private void SummonAnotherHero()
@@ -104,7 +104,7 @@ public class SonDaNhan : HeroCard, ITarget
             chosenCard.slot.OnSelectHeroCard.Invoke(chosenCard.slot);
         }
     }
-    private void CreateProtectionField()
+    private async Task CreateProtectionField()
     {
         if (this.cardData.isPlayer == false)
             return;
@@ -136,6 +136,6 @@ public class SonDaNhan : HeroCard, ITarget
 
         cardInitializer.InitializeInHand(api_cardData);
         slot.GetDrawn();
-        NakamaServer.Instance.ServerRPC_CreateCard(api_cardData);
+        await NakamaServer.Instance.ServerRPC_CreateCard(api_cardData);
     }
 }

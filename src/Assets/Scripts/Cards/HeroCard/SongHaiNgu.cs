@@ -78,7 +78,7 @@ public class SongHaiNgu : HeroCard, ITarget
         if (cardData.isPlayer)
         {
             if (CardHolderManager.Instance.PlayerCanUseMainSkill())
-                KillNonCombatOpponentHeroCard();
+                await KillNonCombatOpponentHeroCard();
             else if (CardHolderManager.Instance.PlayerCanUseSubSkill())
             {
 
@@ -87,7 +87,7 @@ public class SongHaiNgu : HeroCard, ITarget
         else
         {
             if (CardHolderManager.Instance.OpponentCanUseMainSkill())
-                KillNonCombatOpponentHeroCard();
+                await KillNonCombatOpponentHeroCard();
             else if (CardHolderManager.Instance.OpponentCanUseSubSkill())
             {
 
@@ -95,7 +95,7 @@ public class SongHaiNgu : HeroCard, ITarget
         }
         await ShowVisual_SendToServer();
     }
-    private async void KillNonCombatOpponentHeroCard()
+    private async Task KillNonCombatOpponentHeroCard()
     {
         if (target[0].isDead)
         {

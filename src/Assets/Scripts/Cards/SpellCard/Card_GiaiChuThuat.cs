@@ -16,9 +16,9 @@ public class GiaiChuThuat : SpellCard
             return;
         await base.PerformEffect();
         await Task.Delay(1750);
-        DestroyAllSpellCardsOnBoard();
+        await DestroyAllSpellCardsOnBoard();
     }
-    private async void DestroyAllSpellCardsOnBoard()
+    private async Task DestroyAllSpellCardsOnBoard()
     {
         GetAllSpellCards();
         foreach (var allySpell in alliedSpellCards)

@@ -25,11 +25,16 @@ public class NguuGiacVuongCreatedCard : SpellCard
         {
             await Die();
         }
-
-        if (used)
+        else if (used)
         {
             await Die();
         }
+    }
+
+    public override async Task Die()
+    {
+        TurnManager.Instance.OnPhaseChanged -= ReduceRemainingRoundToLive;
+        await base.Die();
     }
 
     protected override bool PassCondition()

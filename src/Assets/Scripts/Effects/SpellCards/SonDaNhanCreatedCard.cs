@@ -13,11 +13,19 @@ public class SonDaNhanCreatedCard : SpellCard
         await base.PerformEffect();
 
         CreateProtectionField();
-        TurnManager.Instance.PassTurnAutomatically();
+        if (cardData.isPlayer)
+        {
+            TurnManager.Instance.PassTurnAutomatically();
+        }
     }
 
     private async void CreateProtectionField()
     {
+        if (!cardData.isPlayer)
+        {
+            HealthManager.Instance.opponentHealth.isProtected = true;
+            return;
+        }
         HealthManager.Instance.playerHealth.isProtected = true;
         await NakamaServer.Instance.ServerRPC_SetProtect(true);
     }

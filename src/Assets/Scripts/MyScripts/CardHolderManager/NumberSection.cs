@@ -49,7 +49,7 @@ public class NumberSection : MonoBehaviour
         List<Cards.Trait> heroTrait = CombatManager.Instance.GetPlayerHeroCard().GetCardData().trait;
 
         if (numberCards.Count != 2) return false;
-        if (numberCards[0].GetCardData().power != 1) return false;
+        if (numberCards[0].GetCardData().power != 1 || numberCards[1].GetCardData().power != 1) return false;
 
         foreach (Cards.Trait trait in heroTrait)
         {

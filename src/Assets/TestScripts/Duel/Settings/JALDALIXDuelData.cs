@@ -67,7 +67,6 @@ namespace JALDALIX.Duel
 
         public void Draw(List<CardIdentify> cards)
         {
-            if (_id == 1) return;
             DrawPileNumber -= cards.Count;
             Hands.AddRange(cards);
             

@@ -21,7 +21,7 @@ public class ChainManager : MonoBehaviour
 
     private void Awake()
     {
-        transform.SetParent(transform.root);
+        transform.SetParent(null);
         DontDestroyOnLoad(this);
         Instance = this;
     }

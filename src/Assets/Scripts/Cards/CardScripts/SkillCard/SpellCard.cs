@@ -69,6 +69,7 @@ public abstract class SpellCard : Card
                     }
                     break;
                 case SpellType.Setup:
+                    remainingRoundToUse = 1;
                     Timer.Instance.StopTimer();
                     TurnManager.Instance.PassTurnAutomatically();
                     break;
@@ -117,6 +118,9 @@ public abstract class SpellCard : Card
 
     public override async Task Die()
     {
+        TurnManager.Instance.OnPhaseChanged -= ReduceRemainingRound;
+        GameManager.Instance.OnAddNewCondition -= AddDebuff;
+        TurnManager.Instance.OnPhaseChanged -= ReduceBuffOrDebuff;
         await base.Die();
         
         if (cardData.isPlayer)
