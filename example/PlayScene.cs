@@ -60,7 +60,9 @@ public static class PlayScene
         Scenes.Set(switchButton, "opponentTurnIcon", Scenes.Ui<Image>("Opponent_Turn_Icon", turnIcon));
         Scenes.Set(switchButton, "playerTurnState", Scenes.Text(switchObject, "PlayerState"));
         Scenes.Set(switchButton, "opponentTurnState", Scenes.Text(switchObject, "OpponentState"));
-        Scenes.Ui<Image>("Turn_Indicator", canvas).gameObject.AddComponent<TurnIndicator>();
+        TurnIndicator indicator = Scenes.Ui<Image>("Turn_Indicator", canvas).gameObject.AddComponent<TurnIndicator>();
+        Scenes.Set(indicator, "red", new Color32(255, 0, 0, 255));
+        Scenes.Set(indicator, "black", new Color32(0, 0, 0, 255));
         Timer timer = Scenes.Ui<Timer>("Timer", canvas);
         Scenes.Set(timer, "fill", Scenes.Ui<Image>("Timer_Fill", timer.gameObject));
 

@@ -139,6 +139,8 @@ public class CardManager : MonoBehaviour
             userID = NakamaServer.Instance.playerList.players[1].playerName,
             id = cardData.id, 
             cardType = cardData.cardType, trait = cardData.trait, element = cardData.element, name = cardData.name, parentName = cardData.parentName,
+            inGameName = cardData.inGameName, description = cardData.description,
+            showConfirmButton = cardData.showConfirmButton, showCancelButton = cardData.showCancelButton, flipWhenPlayed = cardData.flipWhenPlayed,
         
             power = cardData.power, 
            

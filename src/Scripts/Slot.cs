@@ -87,11 +87,10 @@ public class Slot : MonoBehaviour, IDragHandler, IEndDragHandler, IBeginDragHand
     {
         if (NakamaServer.Instance != null)
         {
-            if (card.cardData.isPlayer)
+            if (!card.cardData.isPlayer)
             {
-                return;
+                GameManager.Instance.playerCardManager.OnOpponentPlayCard += NakamaServer_OnPlaceCard;
             }
-            GameManager.Instance.playerCardManager.OnOpponentPlayCard += NakamaServer_OnPlaceCard;
         }
 
         CardHolderManager.Instance.playerHand.OnDragCard += SlotManager_OnDragCard;
@@ -473,7 +472,7 @@ public class Slot : MonoBehaviour, IDragHandler, IEndDragHandler, IBeginDragHand
     public void ResetToHand_FromServer()
     {
         parent.SetParent(CardHolderManager.Instance.opponentHand.transform);
-        parent.SetSiblingIndex(CardHolderManager.Instance.playerHand.transform.childCount - 2);
+        parent.SetSiblingIndex(CardHolderManager.Instance.opponentHand.transform.childCount - 2);
         cardVisual.inHand = true;
         cardVisual.transform.DOScale(1.35f, .25f).SetEase(Ease.OutBack);
         cardVisual.transform.SetAsLastSibling();

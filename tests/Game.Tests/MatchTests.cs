@@ -1,5 +1,6 @@
 using System.Linq;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 namespace Game.Tests
@@ -40,6 +41,10 @@ namespace Game.Tests
                 opponent.Shows("Hand (Enemy)", "Face: ", card.Replace("_Player_", "_Enemy_"));
             }
             opponent.Shows("=====Green_Side=====", "Face: ", "HeroCard_Player_AnLacTru health 2");
+            // While a card is dragged, the hand's other cards let the pointer through.
+            CardHolderManager.Instance.playerHand.DragCard();
+            Assert.All(Hand("Player"), card => Assert.False(Play.Find<Image>(card).raycastTarget));
+            CardHolderManager.Instance.playerHand.NoLongerDragCard();
 
             CardHolderManager.Instance.random = 3;
             PlaySceneManager.Instance.diceRollingCanvas.RollDice(3);
@@ -54,8 +59,10 @@ namespace Game.Tests
             OpponentPicksFirst(opponent);
 
             Play.Type("click SwitchTurnButton");
-            Play.Frames(0.3);
+            Play.Frames(1);
             Assert.True(Play.MyTurn);
+            // The turn indicator turns red on this side's turn.
+            Assert.True(Play.Find<Image>("Turn_Indicator").color.r > 0.5f);
             Play.Type("click HeroCard_Player_NgoCong", "click SwitchTurnButton");
             Play.Until(() => !Play.MyTurn);
             if (first)

@@ -17,11 +17,11 @@ public class TurnIndicator : MonoBehaviour
     {
         if (TurnManager.Instance.IsMyTurn())
         {
-            image.color = Color.Lerp(black, red, Time.deltaTime);
+            image.color = Color.Lerp(image.color, red, Time.deltaTime);
         }
         else
         {
-            image.color = Color.Lerp(red, black, Time.deltaTime);
+            image.color = Color.Lerp(image.color, black, Time.deltaTime);
         }
     }
 }

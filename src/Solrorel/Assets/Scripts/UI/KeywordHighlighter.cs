@@ -63,7 +63,7 @@ public class KeywordHighlighter : MonoBehaviour, IPointerMoveHandler
                 keywordPopup.ResetText();
             }
         }
-        else
+        else if (keywordPopup != null)
         {
             keywordPopup.ResetText();
         }

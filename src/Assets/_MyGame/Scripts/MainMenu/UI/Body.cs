@@ -47,7 +47,7 @@ namespace MainMenu
                .SetRelative();
 
             yield return new WaitForSeconds(0.1f);
-            _canvasGroup.DOFade(0, 0.15f).OnComplete(() => _rectTransform.anchoredPosition += Vector2.up * -20);
+            _canvasGroup.DOFade(0, 0.15f).OnComplete(() => _rectTransform.anchoredPosition += Vector2.up * -100);
             _canvasGroup.interactable = false;
             _canvasGroup.blocksRaycasts = false;
         }

@@ -234,8 +234,8 @@ public class CardVisual : MonoBehaviour
     {
         Vector3 newPosition = Vector3.up * (slot.IsDragging() ? 0 : curveYOffset);
 
-        float lerpedX = Mathf.LerpAngle(transform.position.x, slot.transform.position.x , followSpeed * Time.deltaTime);
-        float lerpedY = Mathf.LerpAngle(transform.position.y, slot.transform.position.y + newPosition.y, followSpeed * Time.deltaTime);
+        float lerpedX = Mathf.Lerp(transform.position.x, slot.transform.position.x , followSpeed * Time.deltaTime);
+        float lerpedY = Mathf.Lerp(transform.position.y, slot.transform.position.y + newPosition.y, followSpeed * Time.deltaTime);
         transform.position = new Vector3(lerpedX, lerpedY, transform.position.z);
     }
 
@@ -244,7 +244,7 @@ public class CardVisual : MonoBehaviour
         Vector3 movement = transform.position - slot.transform.position;
         movementDelta = Vector3.Lerp(movementDelta, movement, 25 * Time.deltaTime);
         Vector3 movementRotation = movementDelta * rotationAmount;
-        rotationDelta = Vector3.Lerp(movementDelta,movementRotation,rotationSpeed * Time.deltaTime);
+        rotationDelta = Vector3.Lerp(rotationDelta,movementRotation,rotationSpeed * Time.deltaTime);
         transform.eulerAngles = new Vector3(transform.eulerAngles.x, transform.eulerAngles.y, Mathf.Clamp(rotationDelta.x,-60,60));
     }
 
