@@ -236,7 +236,7 @@ namespace Game.Tests
             HeroSkillTests.AtPhase(field, Phase.Draw);
             Play.Frames(0.3);
             Assert.NotEqual(shown, face.enabled);
-            // The opponent's SonDaNhanCreatedCard protects that side, and leaves this side's turn alone.
+            // The opponent's SonDaNhanCreatedCard, whose owner sends the protection, leaves this side's health and turn alone.
             Table.Run(Table.Give("SonDaNhanCreatedCard", false).PerformEffect());
             Assert.True(!Table.Health.isProtected && Play.MyTurn);
             // SonDaNhanCreatedCard protects this side, sends it (33) and passes the turn.

@@ -12,20 +12,15 @@ public class SonDaNhanCreatedCard : SpellCard
         if (!CanPerform()) { return; }
         await base.PerformEffect();
 
+        // The owner's client protects its side and sends it to the other
+        if (!cardData.isPlayer) { return; }
+
         CreateProtectionField();
-        if (cardData.isPlayer)
-        {
-            TurnManager.Instance.PassTurnAutomatically();
-        }
+        TurnManager.Instance.PassTurnAutomatically();
     }
 
     private async void CreateProtectionField()
     {
-        if (!cardData.isPlayer)
-        {
-            HealthManager.Instance.opponentHealth.isProtected = true;
-            return;
-        }
         HealthManager.Instance.playerHealth.isProtected = true;
         await NakamaServer.Instance.ServerRPC_SetProtect(true);
     }
