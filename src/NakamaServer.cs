@@ -49,7 +49,7 @@ public class NakamaServer : MonoBehaviour
     private const int CardDieOpCode = 24;
     private const int SetCombatStateOpCode = 26;
     private const int AddDebuffToHeroCard = 27;
-    private const int AddBleedToOpponent = 28;
+    private const int DealDamageToOpponentOpCode = 28;
     private const int FlipCardOpCode = 29;
     private const int AddRegen = 30;
     private const int CardTakeDamageOpCode = 31;
@@ -104,12 +104,12 @@ public class NakamaServer : MonoBehaviour
                 {
                     Debug.Log($"{user.Username} joined the match");
                     
-                    var temp = new PlayerData
+                    var joinedPlayer = new PlayerData
                     {
                         playerName = user.Username,
                         playerId = user.UserId
                     };
-                    playerList.players.Add(temp);
+                    playerList.players.Add(joinedPlayer);
                     MainMenuManager.Instance.lobbyPanel.Show(playerList);
                 }
                 
@@ -173,7 +173,7 @@ public class NakamaServer : MonoBehaviour
                     break;
                 case AddDebuffToHeroCard : ClientRPC_AddDebuffToOpponentHeroCard(matchState);
                     break;
-                case AddBleedToOpponent : ClientRPC_DealDamageToOpponent(matchState);
+                case DealDamageToOpponentOpCode : ClientRPC_DealDamageToOpponent(matchState);
                     break;
                 case FlipCardOpCode : ClientRPC_FlipCard(matchState);
                     break;
@@ -459,9 +459,9 @@ public class NakamaServer : MonoBehaviour
             IEnumerator CO_Player2ReceiveDiceResult()
             {
                 yield return new WaitForSeconds(waitTime);
-                var convertToInt = Encoding.UTF8.GetString(matchState.State);
+                var incomingDiceResult = Encoding.UTF8.GetString(matchState.State);
                 
-                PlaySceneManager.Instance.diceRollingCanvas.RollDice(Convert.ToInt16(convertToInt));
+                PlaySceneManager.Instance.diceRollingCanvas.RollDice(Convert.ToInt16(incomingDiceResult));
             }
         });
     }
@@ -480,8 +480,8 @@ public class NakamaServer : MonoBehaviour
     
     public async Task ServerRPC_ChangeHealth(ChangedHealthValue value)
     {
-        HealthManager.Instance.SetPlayersHealth(value.playersHealth);
-        HealthManager.Instance.SetOpponentHealth(value.opponentsHealth);
+        HealthManager.Instance.ChangePlayersHealth(value.playersHealth);
+        HealthManager.Instance.ChangeOpponentHealth(value.opponentsHealth);
         
         string convertToJson = JsonWriter.ToJson(value);
         await socket.SendMatchStateAsync(match.Id, ChangeHealthOpCode, convertToJson);
@@ -492,8 +492,8 @@ public class NakamaServer : MonoBehaviour
         UnityMainThreadDispatcher.Instance().Enqueue(() =>
         {
             var incomingChangedHealthValue = JsonUtility.FromJson<ChangedHealthValue>(Encoding.UTF8.GetString(matchState.State));
-            HealthManager.Instance.SetPlayersHealth(incomingChangedHealthValue.opponentsHealth);
-            HealthManager.Instance.SetOpponentHealth(incomingChangedHealthValue.playersHealth);
+            HealthManager.Instance.ChangePlayersHealth(incomingChangedHealthValue.opponentsHealth);
+            HealthManager.Instance.ChangeOpponentHealth(incomingChangedHealthValue.playersHealth);
         });
     }
     
@@ -695,10 +695,10 @@ public class NakamaServer : MonoBehaviour
 
     public async Task ServerRPC_DealDamageToOpponent(int amount)
     {
-        HealthManager.Instance.SetOpponentHealth(amount);
+        HealthManager.Instance.ChangeOpponentHealth(amount);
         
         string convertToJson = JsonWriter.ToJson(amount);
-        await socket.SendMatchStateAsync(match.Id, AddBleedToOpponent, convertToJson);
+        await socket.SendMatchStateAsync(match.Id, DealDamageToOpponentOpCode, convertToJson);
     }
     
     private void ClientRPC_DealDamageToOpponent(IMatchState matchState)
@@ -706,7 +706,7 @@ public class NakamaServer : MonoBehaviour
         UnityMainThreadDispatcher.Instance().Enqueue(() =>
         {
             var incomingDamage = Convert.ToInt16(Encoding.UTF8.GetString(matchState.State));
-            HealthManager.Instance.SetPlayersHealth(incomingDamage);
+            HealthManager.Instance.ChangePlayersHealth(incomingDamage);
         });
     }
 
@@ -773,14 +773,14 @@ public class NakamaServer : MonoBehaviour
     {
         UnityMainThreadDispatcher.Instance().Enqueue(() =>
         {
-            var cardDataToDestroy = JsonUtility.FromJson<CardData>(Encoding.UTF8.GetString(matchState.State));
+            var cardDataToDamage = JsonUtility.FromJson<CardData>(Encoding.UTF8.GetString(matchState.State));
             
-            cardDataToDestroy.cardType = cardDataToDestroy.cardType;
-            cardDataToDestroy.element = cardDataToDestroy.element;
-            cardDataToDestroy.spellType = cardDataToDestroy.spellType;
-            cardDataToDestroy.trait = cardDataToDestroy.trait.Select(t => t).ToList();
+            cardDataToDamage.cardType = cardDataToDamage.cardType;
+            cardDataToDamage.element = cardDataToDamage.element;
+            cardDataToDamage.spellType = cardDataToDamage.spellType;
+            cardDataToDamage.trait = cardDataToDamage.trait.Select(t => t).ToList();
             
-            GameManager.Instance.playerCardManager.CardTakeDamge(cardDataToDestroy);
+            GameManager.Instance.playerCardManager.CardTakeDamge(cardDataToDamage);
         });
     }
 
@@ -834,10 +834,10 @@ public class NakamaServer : MonoBehaviour
     {
         UnityMainThreadDispatcher.Instance().Enqueue(() =>
         {
-            var p = Encoding.UTF8.GetString(matchState.State);
-            var convertBoolToString = Convert.ToBoolean(p);
+            var incomingIsProtected = Encoding.UTF8.GetString(matchState.State);
+            var isProtected = Convert.ToBoolean(incomingIsProtected);
             
-            HealthManager.Instance.opponentHealth.isProtected = convertBoolToString;
+            HealthManager.Instance.opponentHealth.isProtected = isProtected;
         });
     }
 

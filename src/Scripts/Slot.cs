@@ -93,8 +93,8 @@ public class Slot : MonoBehaviour, IDragHandler, IEndDragHandler, IBeginDragHand
             }
         }
 
-        CardHolderManager.Instance.playerHand.OnDragCard += SlotManager_OnDragCard;
-        CardHolderManager.Instance.playerHand.OnNoLongerDragCard += SlotManager_OnEndDragCard;
+        CardHolderManager.Instance.playerHand.OnDragCard += PlayerHand_OnDragCard;
+        CardHolderManager.Instance.playerHand.OnNoLongerDragCard += PlayerHand_OnNoLongerDragCard;
 
         
     }
@@ -129,7 +129,7 @@ public class Slot : MonoBehaviour, IDragHandler, IEndDragHandler, IBeginDragHand
 
     #region Events
 
-    private void SlotManager_OnDragCard(object sender, EventArgs eventArgs)
+    private void PlayerHand_OnDragCard(object sender, EventArgs eventArgs)
     {
         if (isDragging)
         {
@@ -138,7 +138,7 @@ public class Slot : MonoBehaviour, IDragHandler, IEndDragHandler, IBeginDragHand
         image.raycastTarget = false;
     }
 
-    private void SlotManager_OnEndDragCard(object sender, EventArgs eventArgs)
+    private void PlayerHand_OnNoLongerDragCard(object sender, EventArgs eventArgs)
     {
         image.raycastTarget = true;
     }
@@ -305,7 +305,7 @@ public class Slot : MonoBehaviour, IDragHandler, IEndDragHandler, IBeginDragHand
 
             yield return new WaitForSeconds(.15f);
 
-            cardVisual.CardSprite().FlipTest(card);
+            cardVisual.CardSprite().FlipWhenPlayed(card);
 
             yield return new WaitForSeconds(.85f);
 

@@ -256,7 +256,7 @@ namespace Game.Tests
             using var opponent = Play.StartMatch();
 
             // A spell's damage (PhaTuTran, TamViHo) takes this client's health to 0.
-            HealthManager.Instance.SetPlayersHealth(-30);
+            HealthManager.Instance.ChangePlayersHealth(-30);
             Play.Until(() => Play.Text("Result_Text") == "You lost" && Play.Find<CanvasGroup>("Result").alpha == 1);
             opponent.Shows("UIManager", "Result_Text: ", "You won");
 

@@ -104,14 +104,14 @@ public class CombatManager : MonoBehaviour
 
     public void AddRoundData()
     {
-        var playerWin = playerState == State.Attack;
-        var opponentWin = opponentState == State.Attack;
+        var playerAttacked = playerState == State.Attack;
+        var opponentAttacked = opponentState == State.Attack;
 
         var data = new RoundData()
         {
             round = ++RoundManager.Instance.currentRound,
-            playerRound = new PlayerRound(combatResult, playerWin, playerPower.Power()),
-            opponentRound = new OpponentRound(combatResult, opponentWin, opponentPower.Power())
+            playerRound = new PlayerRound(combatResult, playerAttacked, playerPower.Power()),
+            opponentRound = new OpponentRound(combatResult, opponentAttacked, opponentPower.Power())
         };
 
         RoundManager.Instance.AddRoundData(data);
@@ -161,7 +161,7 @@ public class CombatManager : MonoBehaviour
         {
             Debug.Log("Opponent win this round");
 
-            HealthManager.Instance.SetPlayersHealth(-opponentPower.Power());
+            HealthManager.Instance.ChangePlayersHealth(-opponentPower.Power());
 
             return false;
         }
@@ -171,7 +171,7 @@ public class CombatManager : MonoBehaviour
 
             combatResult = true;
 
-            HealthManager.Instance.SetOpponentHealth(-playerPower.Power());
+            HealthManager.Instance.ChangeOpponentHealth(-playerPower.Power());
 
             return false;
         }
@@ -204,7 +204,7 @@ public class CombatManager : MonoBehaviour
             
             combatResult = true;
 
-            HealthManager.Instance.SetOpponentHealth(-differenceValue);
+            HealthManager.Instance.ChangeOpponentHealth(-differenceValue);
 
             await opponentSelectedHeroCard.TakeDamage(-1);
         }
@@ -214,7 +214,7 @@ public class CombatManager : MonoBehaviour
            
             combatResult = false;
 
-            HealthManager.Instance.SetPlayersHealth(differenceValue);
+            HealthManager.Instance.ChangePlayersHealth(differenceValue);
 
             await playerSelectedHeroCard.TakeDamage(-1);
         }

@@ -49,7 +49,7 @@ public class Hand : MonoBehaviour
         spreadShrinkButton.raycastTarget = true;
     }
 
-    IEnumerator can_cancel_while_2()
+    IEnumerator cant_cancel_while_discarding()
     {
         yield return new WaitForSeconds(0.3f);
         spreadShrinkButton.raycastTarget = false;
@@ -100,7 +100,7 @@ public class Hand : MonoBehaviour
     public async void SetDiscardingMode()
     {
         await Task.Delay(860);
-        StartCoroutine(can_cancel_while_2());
+        StartCoroutine(cant_cancel_while_discarding());
 
         handResetSection.OnHandSpread();
         

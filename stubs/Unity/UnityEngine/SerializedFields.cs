@@ -205,8 +205,8 @@ namespace UnityEngine
                 return CloneAsset(original);
             }
             Dictionary<Object, Object> map = new Dictionary<Object, Object>(ReferenceEqualityComparer.Instance);
-            List<Component> pairs = new List<Component>();
-            GameObject clone = CloneTree(sourceObject, map, pairs);
+            List<Component> sources = new List<Component>();
+            GameObject clone = CloneTree(sourceObject, map, sources);
             clone.name = sourceObject.name + "(Clone)";
             if (!ReferenceEquals(parent, null) && !parent.destroyed)
             {
@@ -217,7 +217,7 @@ namespace UnityEngine
             {
                 Engine.roots.Add(clone.transform);
             }
-            foreach (Component source in pairs)
+            foreach (Component source in sources)
             {
                 Component copy = (Component)map[source];
                 SerializedFields.Copy(source, copy, map);
@@ -233,7 +233,7 @@ namespace UnityEngine
             return sourceComponent != null ? map[sourceComponent] : clone;
         }
 
-        private static GameObject CloneTree(GameObject source, Dictionary<Object, Object> map, List<Component> pairs)
+        private static GameObject CloneTree(GameObject source, Dictionary<Object, Object> map, List<Component> sources)
         {
             Transform transform = source.transform is RectTransform ? new RectTransform() : new Transform();
             transform.CopyLocalValues(source.transform);
@@ -252,7 +252,7 @@ namespace UnityEngine
                 copy.gameObject = clone;
                 clone.components.Add(copy);
                 map[c] = copy;
-                pairs.Add(c);
+                sources.Add(c);
             }
             foreach (Transform child in source.transform.children)
             {
@@ -260,7 +260,7 @@ namespace UnityEngine
                 {
                     continue;
                 }
-                GameObject childClone = CloneTree(child.gameObject, map, pairs);
+                GameObject childClone = CloneTree(child.gameObject, map, sources);
                 childClone.transform.parentTransform = transform;
                 transform.children.Add(childClone.transform);
             }

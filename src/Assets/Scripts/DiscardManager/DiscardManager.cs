@@ -55,7 +55,7 @@ public class DiscardManager : MonoBehaviour
 
     public async void EndDiscarding()
     {
-        source.slot.cardVisual.CardSprite().FlipTest(source);
+        source.slot.cardVisual.CardSprite().FlipWhenPlayed(source);
 
         await NakamaServer.Instance.ServerRPC_FlipCard(source.cardData);
 

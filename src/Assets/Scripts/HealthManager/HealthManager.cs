@@ -24,13 +24,13 @@ public class HealthManager : MonoBehaviour
     {
     }
 
-    public void SetPlayersHealth(int value)
+    public void ChangePlayersHealth(int value)
     {
         playerHealth.ChangeHealth(value);
     
     }
 
-    public void SetOpponentHealth(int value)
+    public void ChangeOpponentHealth(int value)
     {
         opponentHealth.ChangeHealth(value);
 

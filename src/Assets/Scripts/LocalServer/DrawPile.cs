@@ -14,18 +14,18 @@ namespace JALDALIX.Duel.LocalServer
             Cards = new List<CardIdentify>();
             Cards.Clear();
 
-            short heroCount = 0;
+            short spellCopyIdx = 0;
             foreach (var cardId in deck.Spells)
             {
-                heroCount = (short)Cards.Where(card => card.CardId == cardId).Count();
-                Cards.Add(new CardIdentify(playerIdx, cardId, heroCount));
+                spellCopyIdx = (short)Cards.Where(card => card.CardId == cardId).Count();
+                Cards.Add(new CardIdentify(playerIdx, cardId, spellCopyIdx));
             }
 
-            short spellCount = 0;
+            short numberCopyIdx = 0;
             foreach (var cardId in numberCards)
             {
-                spellCount = (short)Cards.Where(card => card.CardId == cardId).Count();
-                Cards.Add(new CardIdentify(playerIdx, cardId, spellCount));
+                numberCopyIdx = (short)Cards.Where(card => card.CardId == cardId).Count();
+                Cards.Add(new CardIdentify(playerIdx, cardId, numberCopyIdx));
             }
 
             Shuffle();

@@ -8,22 +8,22 @@ public static class CardDataConverter
     {
         string type = "";
         string side = cardData.isPlayer ? "Player" : "Enemy";
-        string heroName = "";
+        string cardName = "";
         switch (cardData.cardType)
         {
             case TypeOfCard.Hero:
                 type = "HeroCard";
-                heroName = type + "_" + side + "_" + cardData.name;
+                cardName = type + "_" + side + "_" + cardData.name;
                 break;
             case TypeOfCard.Spell:
                 type = "SpellCard";
-                heroName = type + "_" + side + "_" + cardData.name;
+                cardName = type + "_" + side + "_" + cardData.name;
                 break;
             case TypeOfCard.Num:
                 type = "NumberCard";
-                heroName = $"{type}_{side}_{cardData.trait[0].ToString()}_{cardData.power}";
+                cardName = $"{type}_{side}_{cardData.trait[0].ToString()}_{cardData.power}";
                 break;
         }
-        return heroName;
+        return cardName;
     }
 }

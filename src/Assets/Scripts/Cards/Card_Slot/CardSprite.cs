@@ -141,15 +141,15 @@ public class CardSprite : MonoBehaviour
                 offset = to3;
                 break;
         }
-        StartCoroutine(Coroutine(offset, firstScale));
+        StartCoroutine(DropCoroutine(offset, firstScale));
     }
 
     public void Flip()
     {
-        StartCoroutine(Coroutine());
+        StartCoroutine(FlipCoroutine());
     }
 
-    IEnumerator Coroutine(Vector2 offset, float firstScale)
+    IEnumerator DropCoroutine(Vector2 offset, float firstScale)
     {
         rectTransform.DOAnchorPos(offset, 0.45f).SetEase(Ease.OutExpo).SetRelative();
         transform.DOScale(firstScale, 0.45f).SetEase(Ease.OutExpo);
@@ -158,7 +158,7 @@ public class CardSprite : MonoBehaviour
         transform.DOScale(1, 0.125f).SetEase(Ease.InBack);
     }
 
-    IEnumerator Coroutine()
+    IEnumerator FlipCoroutine()
     {
         transform.DOLocalRotate(Vector3.up * 180, 0.25f).SetRelative();
         yield return new WaitForSeconds(0.25f/ 2f - 0.01f);
@@ -178,7 +178,7 @@ public class CardSprite : MonoBehaviour
         }
     }
     
-    public void FlipTest(Card card)
+    public void FlipWhenPlayed(Card card)
     {
         if (card.cardData.flipWhenPlayed)
         {

@@ -50,12 +50,12 @@ public class ThaiLongNuong : HeroCard, ITarget
         if (!CanPerform())
             return;
         await base.PerformEffect();
-        foreach (Card spellCards in target)
+        foreach (Card spellCard in target)
         {
-            if(!spellCards.isDead)
+            if(!spellCard.isDead)
             {
-                await spellCards.Die();
-                await NakamaServer.Instance.ServerRPC_CardDie(spellCards.cardData);
+                await spellCard.Die();
+                await NakamaServer.Instance.ServerRPC_CardDie(spellCard.cardData);
             }
         }
     }

@@ -11,10 +11,10 @@ public class HoiSinhKhi : SpellCard
         }
 
         bool lastRoundDefense = !RoundManager.Instance.roundData[roundNumber - 1].playerRound.attack;
-        bool claw2RoundBeforeDefense = !RoundManager.Instance.roundData[roundNumber-2].playerRound.attack;
-        bool claw3RoundBeforeDefense = !RoundManager.Instance.roundData[roundNumber - 3].playerRound.attack;
+        bool secondLastRoundDefense = !RoundManager.Instance.roundData[roundNumber-2].playerRound.attack;
+        bool thirdLastRoundDefense = !RoundManager.Instance.roundData[roundNumber - 3].playerRound.attack;
 
-        if (!lastRoundDefense || !claw2RoundBeforeDefense || !claw3RoundBeforeDefense)
+        if (!lastRoundDefense || !secondLastRoundDefense || !thirdLastRoundDefense)
         {
             return false;
         }

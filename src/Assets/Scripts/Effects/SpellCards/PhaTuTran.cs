@@ -10,8 +10,8 @@ public class PhaTuTran : SpellCard
             return false;
         }
 
-        List<Card> count = ChainManager.Instance.cardEffectsList;
-        if (count[count.Count - 1].cardData.isPlayer)
+        List<Card> cardEffects = ChainManager.Instance.cardEffectsList;
+        if (cardEffects[cardEffects.Count - 1].cardData.isPlayer)
         {
             return false;
         }
@@ -61,13 +61,13 @@ public class PhaTuTran : SpellCard
 
     private async void DisableOpponentsEffect()
     {
-        List<Card> count = ChainManager.Instance.cardEffectsList;
-        if (count[count.Count - 1].isDead)
+        List<Card> cardEffects = ChainManager.Instance.cardEffectsList;
+        if (cardEffects[cardEffects.Count - 1].isDead)
         {
             return;
         }
 
-        await count[count.Count - 1].Die();
+        await cardEffects[cardEffects.Count - 1].Die();
     }
 
     public bool IsTargetValid(Card card)

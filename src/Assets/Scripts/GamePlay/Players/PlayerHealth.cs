@@ -69,8 +69,8 @@ public class PlayerHealth : MonoBehaviour
 
     private IEnumerator HealthCoroutine(int value)
     {
-        float v = System.Convert.ToInt32(health);
-        var t = health + value;
+        float shownHealth = System.Convert.ToInt32(health);
+        var targetHealth = health + value;
         health = health + value;
         if (health <= 0 && this.name == "Player_Health")
         {
@@ -82,8 +82,8 @@ public class PlayerHealth : MonoBehaviour
         while (step < 2.0f)
         {
             step += Time.deltaTime;
-            v = Mathf.Lerp(v, t, step / 2.0f);
-            currentHealth.text = System.Convert.ToInt32(v).ToString();
+            shownHealth = Mathf.Lerp(shownHealth, targetHealth, step / 2.0f);
+            currentHealth.text = System.Convert.ToInt32(shownHealth).ToString();
             yield return null;
         }
 

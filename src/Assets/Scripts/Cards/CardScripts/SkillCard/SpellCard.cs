@@ -83,7 +83,7 @@ public abstract class SpellCard : Card
                     break;
                 case SpellType.Special:
                     Timer.Instance.StopTimer();
-                    slot.cardVisual.CardSprite().FlipTest(this);
+                    slot.cardVisual.CardSprite().FlipWhenPlayed(this);
 
                     if (this is not ITarget)
                     {
@@ -207,7 +207,7 @@ public abstract class SpellCard : Card
 
         if (cardData.spellType != SpellType.Burst && cardData.spellType != SpellType.Special && cardData.spellType != SpellType.Continuous)
         {
-            slot.cardVisual.CardSprite().FlipTest(this);
+            slot.cardVisual.CardSprite().FlipWhenPlayed(this);
             
             if (cardData.spellType == SpellType.Setup)
             {

@@ -94,7 +94,7 @@ public class NumberCard : Card
 
         NumberCard firstNumberCard = CardHolderManager.Instance.playerNumberCardHolder.Cards()[0] as NumberCard;
 
-        bool combat = CombatManager.Instance.GetPlayerHeroCard().cardData.subSkill.Length > 0;
+        bool heroHasSubSkill = CombatManager.Instance.GetPlayerHeroCard().cardData.subSkill.Length > 0;
 
         // Type 1
         bool firstCardValue = firstNumberCard.cardData.power == 1;
@@ -124,7 +124,7 @@ public class NumberCard : Card
             Debug.Log("This card played is not same trait");
         }
 
-        if (firstCardValue && firstCardTrait && secondCardValue && secondCardTrait && combat)
+        if (firstCardValue && firstCardTrait && secondCardValue && secondCardTrait && heroHasSubSkill)
         {
             return true;
         }

@@ -111,7 +111,7 @@ public class ChauPhongMa : HeroCard
             }
             else if (CardHolderManager.Instance.PlayerCanUseSubSkill())
             {
-                DestroyOpponentCardsInHand();
+                CountCardsToBurn();
                 await BurnOpponentCards();
             }
         }
@@ -136,7 +136,7 @@ public class ChauPhongMa : HeroCard
         TurnManager.Instance.GetOnCombatCalculationPhaseEffects(this);
     }
 
-    void DestroyOpponentCardsInHand()
+    void CountCardsToBurn()
     {
         int fireTimes = FireMultiplier();
         int fireAlliedHeroInt = FireAlliedHero();
@@ -163,14 +163,14 @@ public class ChauPhongMa : HeroCard
         List<Card> allOpponentInHand = new List<Card>();
         List<Card> randomOpponentInHandList = new List<Card>();
 
-        int hand = CardHolderManager.Instance.opponentHand.transform.childCount;
+        int handCount = CardHolderManager.Instance.opponentHand.transform.childCount;
 
-        for (int i = 0; i < hand; i++)
+        for (int i = 0; i < handCount; i++)
         {
             allOpponentInHand.Add(CardHolderManager.Instance.opponentHand.transform.GetChild(i).transform.GetChild(0).GetComponent<Card>());
         }
 
-        if (cardBurnCount > hand)
+        if (cardBurnCount > handCount)
         {
             return allOpponentInHand;
         }
