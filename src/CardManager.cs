@@ -300,7 +300,7 @@ public class CardManager : MonoBehaviour
         var opponentName = cardData.isPlayer ? CardDataConverter.CardName(cardData).Replace("Player", "Enemy") :CardDataConverter.CardName(cardData).Replace("Enemy", "Player");
         var card = GameObject.Find(opponentName).GetComponent<HeroCard>();
         Debug.Log(card);
-        ((IHuntedHandler)card).GetHunted();
+        card.GetHunted();
     }
 
     public void SendEvent_OpponentPlayCard(CardData cardData){

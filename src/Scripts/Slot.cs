@@ -430,9 +430,7 @@ public class Slot : MonoBehaviour, IDragHandler, IEndDragHandler, IBeginDragHand
         {
             float max = transform.parent.parent.childCount - 1;
 
-            var normalizedValue = ownIndex.Remap(0, max, 0, 1);
-
-            return normalizedValue;
+            return ownIndex.Remap(0, max, 0, 1);
         }
 
         return 0;

@@ -103,13 +103,12 @@ namespace Game.Tests
         public static CardData Data(string asset)
         {
             CardData so = Resources.Load<CardScriptableObjects>("ScriptableObjects/" + asset).cardData;
-            CardData data = new CardData
+            return new CardData
             {
                 cardType = so.cardType, trait = so.trait, element = so.element, name = so.name, power = so.power, spellType = so.spellType, spellSkill = so.spellSkill,
                 mainSkill = so.mainSkill, subSkill = so.subSkill, health = so.health, cardDebuffList = so.cardDebuffList, showConfirmButton = so.showConfirmButton,
                 showCancelButton = so.showCancelButton, userID = NakamaServer.Instance.playerList.players[0].playerName, id = created++, isPlayer = true,
             };
-            return data;
         }
 
         // The card's condition; when it fails, the notification it shows.

@@ -86,9 +86,7 @@ public class GameManager : MonoBehaviour
         {
             cardDataListSecondClass.Add(cardDataListHolder.list[i]);
 
-            var cardData = Resources.Load<CardScriptableObjects>("ScriptableObjects/" + cardDataListSecondClass[i]);
-
-            cardDataListSecond.Add(cardData);
+            cardDataListSecond.Add(Resources.Load<CardScriptableObjects>("ScriptableObjects/" + cardDataListSecondClass[i]));
 
         }
     }
@@ -103,9 +101,7 @@ public class GameManager : MonoBehaviour
         {
             this.playerHeroCardData.heroCardDataList.Add(playerHeroCardData.heroCardDataList[i]);
 
-            var cardData = Resources.Load<CardScriptableObjects>("ScriptableObjects/" + playerHeroCardData.heroCardDataList[i]);
-
-            heroCardDataSecond.Add(cardData);
+            heroCardDataSecond.Add(Resources.Load<CardScriptableObjects>("ScriptableObjects/" + playerHeroCardData.heroCardDataList[i]));
         }
 
     }

@@ -95,9 +95,7 @@ public class DiscardManager : MonoBehaviour
 
         foreach (var discardCard in discard.discardCards)
         {
-            var convertName = discardCard.Replace("Player", "Enemy");
-
-            convertCardsToDiscard.Add(convertName);
+            convertCardsToDiscard.Add(discardCard.Replace("Player", "Enemy"));
         }
 
         foreach (var name in convertCardsToDiscard)

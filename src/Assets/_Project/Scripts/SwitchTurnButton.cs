@@ -181,8 +181,7 @@ public class SwitchTurnButton : MonoBehaviour
         IEnumerator ChangeTurnIcon_Server_Coroutine()
         {
             // Animate icon
-            Vector3 rotation = Vector3.up * 180;
-            turnIcon.DOLocalRotate(rotation, 0.25f);
+            turnIcon.DOLocalRotate(Vector3.up * 180, 0.25f);
             yield return new WaitForSeconds(0.25f / 2 - 0.01f);
 
             // Switch turn icon

@@ -125,9 +125,7 @@ public abstract class Card : MonoBehaviour, IDebuff, IPointerUpHandler, IPointer
         {
             if (!debuff.HasCompleted())
             {
-                string _debuffName = debuff.conditionName;
-                string _roundsRemaining = debuff.roundsRemaining.ToString();
-                NotificationText.Instance.ShowNormal(new Notification() { description = "This card got " + _debuffName + " for " + _roundsRemaining + " rounds" });
+                NotificationText.Instance.ShowNormal(new Notification() { description = "This card got " + debuff.conditionName + " for " + debuff.roundsRemaining.ToString() + " rounds" });
 
 
                 return false;

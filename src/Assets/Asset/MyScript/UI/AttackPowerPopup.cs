@@ -35,8 +35,7 @@ public class AttackPowerPopup : MonoBehaviour
     }
     void SetRandomImageRotation()
     {
-        float val = Random.Range(30f, 160f);
-        image.transform.eulerAngles = new Vector3(0, 0, val);
+        image.transform.eulerAngles = new Vector3(0, 0, Random.Range(30f, 160f));
     }
 
     void SetImageColor(bool isPlayer)

@@ -92,8 +92,7 @@ public abstract class HeroCard : Card, IHuntedHandler
     }
     private IEnumerator AttackAnimation(CardSprite cardSprite, CardVisual cardVisual)
     {
-        var wait = new WaitForSeconds(0.25f);
-        yield return wait;
+        yield return new WaitForSeconds(0.25f);
 
         cardSprite.ChangeScale(1.25f, 0.6f, true, Ease.OutExpo);
         cardSprite.OverrideSorting(true);
@@ -109,8 +108,7 @@ public abstract class HeroCard : Card, IHuntedHandler
             yield return new WaitForSeconds(0.5f);
 
             this.parent.DOAnchorPosY(-50f, 0.25f).SetRelative();
-            var newWait = new WaitForSeconds(0.25f);
-            yield return newWait;
+            yield return new WaitForSeconds(0.25f);
 
             cardVisual.ChangeFollowSpeed(cardFollowSpeed);
             this.parent.DOAnchorPosY(30, 0.005f).SetEase(Ease.InExpo);
@@ -125,8 +123,7 @@ public abstract class HeroCard : Card, IHuntedHandler
             yield return new WaitForSeconds(0.5f);
 
             this.parent.DOAnchorPosY(50f, 0.25f).SetRelative();
-            var newWait = new WaitForSeconds(0.25f);
-            yield return newWait;
+            yield return new WaitForSeconds(0.25f);
 
             slot.cardVisual.ChangeFollowSpeed(cardFollowSpeed);
             this.parent.DOAnchorPosY(-30, 0.005f).SetEase(Ease.InExpo);

@@ -69,7 +69,7 @@ public class PlayerHealth : MonoBehaviour
 
     private IEnumerator HealthCoroutine(int value)
     {
-        float shownHealth = System.Convert.ToInt32(health);
+        float shownHealth = health;
         var targetHealth = health + value;
         health = health + value;
         if (health <= 0 && this.name == "Player_Health")

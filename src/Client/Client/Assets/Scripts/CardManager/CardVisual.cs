@@ -304,7 +304,7 @@ public class CardVisual : MonoBehaviour
             }
             else
             {
-                tiltParent.eulerAngles = new Vector3((float)CameraMovement.CameraTiltX(), transform.eulerAngles.y, lerpZ);
+                tiltParent.eulerAngles = new Vector3(CameraMovement.CameraTiltX(), transform.eulerAngles.y, lerpZ);
             }
         }
 

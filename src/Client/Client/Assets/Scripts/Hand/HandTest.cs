@@ -21,7 +21,7 @@ public class HandTest : MonoBehaviour
         if (cards.Count == 0) return;
         for (int i = 0; i < cards.Count; i++)
         {
-            float normalizedPosition = cards.Count > 1 ? (float)i / (float)(cards.Count - 1) : 0.5f;
+            float normalizedPosition = cards.Count > 1 ? (float)i / (cards.Count - 1) : 0.5f;
 
             float height = positionCurve.Evaluate(normalizedPosition);
 
