@@ -87,8 +87,8 @@ namespace JALDALIX.Duel.LocalServer
 
             drawPiles = new List<DrawPile> { userDrawPile, botDrawPile };
 
-            var user = new PlayerData(0, 30, userDrawPile.Count, HeroCard.Ids2Cards(userDeck.Heros));
-            var bot = new PlayerData(1, 30, botDrawPile.Count, HeroCard.Ids2Cards(botDeck.Heros));
+            var user = new PlayerData(userIdx, 30, userDrawPile.Count, HeroCard.Ids2Cards(userDeck.Heros));
+            var bot = new PlayerData(botIdx, 30, botDrawPile.Count, HeroCard.Ids2Cards(botDeck.Heros));
 
             var playerDatas = new List<PlayerData> { user, bot };
             var turnData = new TurnData();
