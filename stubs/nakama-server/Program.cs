@@ -1,4 +1,4 @@
-// Stand-in for the Nakama server: only what the game's NakamaServer.cs calls (see shared/nakama-protocol.md).
+// Stand-in for the Nakama server: only what the game's NakamaServer.cs calls.
 //
 // Start:    dotnet run --project stubs/nakama-server        listens on http://127.0.0.1:7350
 // Settings: environment variable NAKAMA_PORT (default 7350; 0 picks a free port)
